@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class ShowColorPagePicker : MonoBehaviour {
+
+    public GameObject colorPagePicker;
+
+    public void ShowPickerPage(bool Shown)
+    {
+        colorPagePicker.GetComponent<Animator>().SetBool("shown", Shown);
+    }
+}
