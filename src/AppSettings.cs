@@ -1,6 +1,5 @@
 using System;
 using System.Text.RegularExpressions;
-using Rocket.UIStyling;
 using UnityEngine;
 using static Util.Logging.AnalyticsHandler;
 

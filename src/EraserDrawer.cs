@@ -4,7 +4,6 @@ using System.Linq;
 using UnityEngine;
 using Vectrosity;
 using UnityEngine.UI;
-using SimpleJSON;
 
 /// <summary>
 /// Eraser drawer: a short tap on a stamp hides it, and a drag or long press draws a

@@ -376,7 +376,7 @@ public class InitColoringpageIndex : Singleton<InitColoringpageIndex> {
         }
         // Locks apply only when a store mode is active and premium is not bought; otherwise
         // IsLocked is left as the prefab sets it.
-        if (ColoringPageStore.Instance.ActiveStoreMode != ColoringPageStore.StoreMode.None && !ColoringPageStore.Instance.IsPremiumBought) {
+        if (ColoringPageStore.Instance.ActiveStoreMode != StoreMode.None && !ColoringPageStore.Instance.IsPremiumBought) {
             if (Array.IndexOf(SettingsTheme.unlockedColoringPages, name) == -1 && !isCreateMandala) {
                 coloringThumbNails[name].GetComponent<ColoringPageThumbnail>().IsLocked = true;
             } else {

@@ -756,7 +756,7 @@ public class PopupManager : MonoBehaviour
 		}
 		// Rating permanently stops the review prompt and counts how many times the store was
 		// opened for it.
-		Util.Logging.AnalyticsHandler.LogDefaultActivityEvent(Util.Logging.AnalyticsHandler.LogType.RateThisApp, (object)null, (string)null, -9999);
+		Util.Logging.AnalyticsHandler.LogDefaultActivityEvent(Util.Logging.AnalyticsHandler.LogType.RateThisApp, (string)null, (string)null, -9999);
 		PlayerPrefs.SetInt("NumberRatingsDone", PlayerPrefs.GetInt("NumberRatingsDone") + 1);
 		WindowManager.instance.OpenUrl(SettingsTheme.AppMarketUrl);
 	}

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
-using Util.MonkeysToUnity;
 
 /// <summary>
 /// Static settings are read through getters from anywhere, while the instance part only sets the

@@ -1,0 +1,81 @@
+// The start: does Unity's part and no more. It sets the screen, the data folder, the language and the
+// reachability, loads the scene, then runs frames and reads one input command a line from standard input.
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+static class Program
+{
+    static int Main(string[] args)
+    {
+        for (int i = 0; i + 1 < args.Length; i++)
+            switch (args[i])
+            {
+                case "--width": Screen.width = int.Parse(args[++i]); break;
+                case "--height": Screen.height = int.Parse(args[++i]); break;
+                case "--data": Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", Path.GetFullPath(args[++i])); break;
+                case "--language": Application.systemLanguage = Enum.Parse<SystemLanguage>(args[++i], true); break;
+            }
+        if (args.Contains("--offline")) Application.internetReachability = NetworkReachability.NotReachable;
+
+        MainScene.Load();
+        Engine.Step();
+        string line;
+        while (!Application.quitRequested && (line = Console.ReadLine()) != null)
+        {
+            string[] p = line.Trim().Split(' ', 2);
+            string rest = p.Length > 1 ? p[1] : "";
+            float[] n = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries)
+                .Select(s => float.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out float f) ? f : 0f).ToArray();
+            try
+            {
+            switch (p[0])
+            {
+                case "frames": for (int f = 1; f < (int)n[0]; f++) Engine.Step(); break;
+                case "down":
+                case "move": Input.SetPointer(new Vector2(n[0], n[1]), true); break;
+                case "up": Input.SetPointer(new Vector2(n[0], n[1]), false); break;
+                case "pinch": Input.SetTouches(new Vector2(n[0], n[1]), new Vector2(n[2], n[3])); break;
+                case "release": Input.SetTouches(); break;
+                case "press": Press(rest, false); break;
+                case "click": Press(rest, true); break;
+                case "key": if (rest == "escape") Input.PressKey(KeyCode.Escape); break;
+                case "type":
+                    if (TouchScreenKeyboard.current != null) { TouchScreenKeyboard.current.text = rest; TouchScreenKeyboard.current.done = true; }
+                    break;
+                case "pause":
+                case "resume":
+                    Engine.Broadcast("OnApplicationPause", p[0] == "pause");
+                    if (p[0] == "pause") PlayerPrefs.Save();
+                    break;
+                case "quit": Application.Quit(); break;
+                case "": continue;
+                default: Console.WriteLine("Unknown command: " + line); continue;
+            }
+            }
+            catch (Exception e) { Debug.LogException(e); }
+            Engine.Step();
+        }
+        PlayerPrefs.Save();
+        return 0;
+    }
+
+    // The pointer goes down on the named object, as a finger on it would; a click also lifts it there.
+    static void Press(string name, bool release)
+    {
+        GameObject target = GameObject.Find(name);
+        if (target == null) { Console.WriteLine("No active object named " + name); return; }
+        Vector2 position = target.transform.position;
+        PointerEventData data = new PointerEventData(EventSystem.current) { position = position, pointerPress = target };
+        Input.SetPointer(position, true);
+        foreach (IPointerDownHandler h in target.GetComponents<IPointerDownHandler>()) h.OnPointerDown(data);
+        if (!release) return;
+        Engine.Step();
+        Input.SetPointer(position, false);
+        foreach (IPointerUpHandler h in target.GetComponents<IPointerUpHandler>()) h.OnPointerUp(data);
+        foreach (IPointerClickHandler h in target.GetComponents<IPointerClickHandler>()) h.OnPointerClick(data);
+    }
+}

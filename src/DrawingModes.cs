@@ -1,0 +1,8 @@
+public enum DrawingModes
+{
+	line,
+	fill,
+	stamp,
+	text,
+	erase
+}

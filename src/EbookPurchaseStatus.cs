@@ -1,0 +1,10 @@
+public enum EbookPurchaseStatus
+{
+	BaseState,
+	NotPurchased,
+	PushedBuy,
+	PaymentSucces,
+	MailAdresCollected,
+	EmailSent,
+	BookDownloaded
+}

@@ -1,0 +1,5 @@
+public enum ExtendBarModes
+{
+	line,
+	color
+}

@@ -1,0 +1,5 @@
+public enum FontMaterial
+{
+	Normal,
+	Outline
+}

@@ -1,0 +1,8 @@
+public enum PromoMoment
+{
+	AppStart,
+	AppClose,
+	BackToCanvas,
+	InterstitialClose,
+	BackFromOpenedAd
+}

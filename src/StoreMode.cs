@@ -1,0 +1,7 @@
+public enum StoreMode
+{
+	None,
+	AddsOnly,
+	Subscription,
+	BuyPremium
+}
