@@ -7,9 +7,18 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
-static class Program
+public static class Program
 {
     static int Main(string[] args)
+    {
+        Start(args);
+        string line;
+        while (!Application.quitRequested && (line = Console.ReadLine()) != null) Execute(line);
+        PlayerPrefs.Save();
+        return 0;
+    }
+
+    public static void Start(params string[] args)
     {
         for (int i = 0; i + 1 < args.Length; i++)
             switch (args[i])
@@ -20,18 +29,19 @@ static class Program
                 case "--language": Application.systemLanguage = Enum.Parse<SystemLanguage>(args[++i], true); break;
             }
         if (args.Contains("--offline")) Application.internetReachability = NetworkReachability.NotReachable;
-
         MainScene.Load();
         Engine.Step();
-        string line;
-        while (!Application.quitRequested && (line = Console.ReadLine()) != null)
+    }
+
+    // One input command, then at least one frame.
+    public static void Execute(string line)
+    {
+        string[] p = line.Trim().Split(' ', 2);
+        string rest = p.Length > 1 ? p[1] : "";
+        float[] n = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries)
+            .Select(s => float.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out float f) ? f : 0f).ToArray();
+        try
         {
-            string[] p = line.Trim().Split(' ', 2);
-            string rest = p.Length > 1 ? p[1] : "";
-            float[] n = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries)
-                .Select(s => float.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out float f) ? f : 0f).ToArray();
-            try
-            {
             switch (p[0])
             {
                 case "frames": for (int f = 1; f < (int)n[0]; f++) Engine.Step(); break;
@@ -52,15 +62,12 @@ static class Program
                     if (p[0] == "pause") PlayerPrefs.Save();
                     break;
                 case "quit": Application.Quit(); break;
-                case "": continue;
-                default: Console.WriteLine("Unknown command: " + line); continue;
+                case "": return;
+                default: Console.WriteLine("Unknown command: " + line); return;
             }
-            }
-            catch (Exception e) { Debug.LogException(e); }
-            Engine.Step();
         }
-        PlayerPrefs.Save();
-        return 0;
+        catch (Exception e) { Debug.LogException(e); }
+        Engine.Step();
     }
 
     // The pointer goes down on the named object, as a finger on it would; a click also lifts it there.

@@ -256,8 +256,10 @@ namespace UnityEngine
             if (!Directory.Exists(dir)) return null;
             string name = Path.GetFileName(path);
             return Directory.GetFiles(dir).OrderBy(f => f, StringComparer.Ordinal)
-                .FirstOrDefault(f => Path.GetFileNameWithoutExtension(f) == name && (f.EndsWith(".png") || f.EndsWith(".bytes") || f.EndsWith(".txt")));
+                .FirstOrDefault(f => string.Equals(Path.GetFileNameWithoutExtension(f), name, StringComparison.OrdinalIgnoreCase) && IsAsset(f));
         }
+
+        static bool IsAsset(string f) => f.EndsWith(".png") || f.EndsWith(".bytes") || f.EndsWith(".txt");
 
         public static Object Load(string path) => Load(path, typeof(Object));
         public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
@@ -275,8 +277,9 @@ namespace UnityEngine
             IEnumerable<string> files = Directory.Exists(dir)
                 ? Directory.GetFiles(dir, "*", SearchOption.AllDirectories).OrderBy(f => f, StringComparer.Ordinal)
                 : FileOf(path) is string f ? new[] { f } : new string[0];
-            return files.Where(f => f.EndsWith(".png") || f.EndsWith(".bytes") || f.EndsWith(".txt"))
-                .SelectMany(AssetsOf).Where(type.IsInstanceOfType).ToArray();
+            // A folder stands for a sprite sheet: its PNGs are listed as sprites unless textures are asked for.
+            return files.Where(IsAsset).SelectMany(AssetsOf)
+                .Where(a => type.IsInstanceOfType(a) && !(type == typeof(Object) && a is Texture2D)).ToArray();
         }
 
         public static Object GetBuiltinResource(Type type, string path) => new Font { name = Path.GetFileNameWithoutExtension(path) };
