@@ -337,7 +337,7 @@ public class EraserDrawer : MonoBehaviour, IDrawer
         pointCounter++;
         prevPoint = pointStartTouch;
 
-        DrawerMain.Instance.addToUndoStack(new UndoStackObject(currentLineGameObject,UndoAction.CreateObject));
+        DrawerMain.Instance.addToUndoStack(new UndoStackObject(currentLineGameObject,UndoAction.CreateLine));
 
         startLineDrawn = true;
     }

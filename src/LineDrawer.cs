@@ -690,7 +690,7 @@ public class LineDrawer : MonoBehaviour, IDrawer {
         prevPoint = pointStartTouch;
 
         // The undo entry is recorded when the line starts, not when it ends.
-        Singleton<DrawerMain>.Instance.addToUndoStack(new UndoStackObject(currentLineGameObject, UndoAction.CreateObject));
+        Singleton<DrawerMain>.Instance.addToUndoStack(new UndoStackObject(currentLineGameObject, UndoAction.CreateLine));
         startLineDrawn = true;
 
         if (UseRainbow)

@@ -26,6 +26,40 @@ public sealed class SceneFixture
 
     public static T Find<T>(string name) where T : Component => GameObject.Find(name).GetComponent<T>();
 
+    // Back on the index with no popup open, the way a user gets there: the back key.
+    public static void Home()
+    {
+        for (int i = 0; i < 5 && (WindowManager.instance.ActivePage != "index" || PopupScreen.CurrentlyOpenPopup != PopupType.none); i++)
+            Run("key escape", "frames 10");
+        Assert.Equal("index", WindowManager.instance.ActivePage);
+    }
+
+    public static void OpenFirstPage()
+    {
+        Home();
+        Run("click ColoringPageThumbnail(Clone)", "frames 30");
+    }
+
+    public static void Tap(float x, float y) => Run($"down {x} {y}", $"up {x} {y}");
+
+    public static void Drag(params float[] xy)
+    {
+        Run($"down {xy[0]} {xy[1]}");
+        for (int i = 2; i < xy.Length; i += 2) Run($"move {xy[i]} {xy[i + 1]}");
+        Run($"up {xy[xy.Length - 2]} {xy[xy.Length - 1]}");
+    }
+
+    // A private field, read as the inspector would show it.
+    public static T Field<T>(object target, string name)
+    {
+        for (Type t = target.GetType(); t != null; t = t.BaseType)
+        {
+            System.Reflection.FieldInfo f = t.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
+            if (f != null) return (T)f.GetValue(target);
+        }
+        throw new MissingFieldException(name);
+    }
+
     // Runs the host as a child process on a command script and returns what it printed.
     public static string RunHost(string dataPath, params string[] commands)
     {

@@ -28,6 +28,11 @@ namespace UnityEngine.Events
             object[] args = hasArgument ? new[] { argument is Object o && o == null ? null : argument } : eventArgs;
             MethodInfo m = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
                 .First(mi => mi.Name == methodName && mi.GetParameters().Length == args.Length);
+            // The inspector hands a slider's float to an int parameter as a whole number.
+            ParameterInfo[] parameters = m.GetParameters();
+            for (int i = 0; i < args.Length; i++)
+                if (args[i] is IConvertible && !parameters[i].ParameterType.IsInstanceOfType(args[i]))
+                    args[i] = Convert.ChangeType(args[i], parameters[i].ParameterType);
             try { m.Invoke(target, args); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
         }
