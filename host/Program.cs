@@ -46,15 +46,20 @@ public static class Program
             {
                 case "frames": for (int f = 1; f < (int)n[0]; f++) Engine.Step(); break;
                 case "down":
-                case "move": Input.SetPointer(new Vector2(n[0], n[1]), true); break;
-                case "up": Input.SetPointer(new Vector2(n[0], n[1]), false); break;
-                case "pinch": Input.SetTouches(new Vector2(n[0], n[1]), new Vector2(n[2], n[3])); break;
-                case "release": Input.SetTouches(); break;
+                case "move": Leave(); Input.SetPointer(new Vector2(n[0], n[1]), true); break;
+                case "up": Input.SetPointer(new Vector2(n[0], n[1]), false); Release(); break;
+                case "pinch": Leave(); Input.SetTouches(new Vector2(n[0], n[1]), new Vector2(n[2], n[3])); break;
+                case "release": Input.SetTouches(); Release(); break;
                 case "press": Press(rest, false); break;
                 case "click": Press(rest, true); break;
                 case "key": if (rest == "escape") Input.PressKey(KeyCode.Escape); break;
                 case "type":
-                    if (TouchScreenKeyboard.current != null) { TouchScreenKeyboard.current.text = rest; TouchScreenKeyboard.current.done = true; }
+                    if (TouchScreenKeyboard.current != null)
+                    {
+                        TouchScreenKeyboard.current.text = rest;
+                        Engine.Step();
+                        TouchScreenKeyboard.current.done = true;
+                    }
                     break;
                 case "pause":
                 case "resume":
@@ -70,19 +75,34 @@ public static class Program
         Engine.Step();
     }
 
+    // The object the pointer went down on: it is under the pointer until the pointer moves, and it hears the
+    // pointer go up wherever that happens, as Unity's event system does.
+    static PointerEventData pressed;
+
     // The pointer goes down on the named object, as a finger on it would; a click also lifts it there.
     static void Press(string name, bool release)
     {
         GameObject target = GameObject.Find(name);
         if (target == null) { Console.WriteLine("No active object named " + name); return; }
         Vector2 position = target.transform.position;
-        PointerEventData data = new PointerEventData(EventSystem.current) { position = position, pointerPress = target };
+        pressed = new PointerEventData(EventSystem.current) { position = position, pointerPress = target };
+        EventSystem.PointerOver.Add(target);
         Input.SetPointer(position, true);
-        foreach (IPointerDownHandler h in target.GetComponents<IPointerDownHandler>()) h.OnPointerDown(data);
+        foreach (IPointerDownHandler h in target.GetComponents<IPointerDownHandler>()) h.OnPointerDown(pressed);
         if (!release) return;
         Engine.Step();
         Input.SetPointer(position, false);
-        foreach (IPointerUpHandler h in target.GetComponents<IPointerUpHandler>()) h.OnPointerUp(data);
-        foreach (IPointerClickHandler h in target.GetComponents<IPointerClickHandler>()) h.OnPointerClick(data);
+        foreach (IPointerClickHandler h in target.GetComponents<IPointerClickHandler>()) h.OnPointerClick(pressed);
+        Release();
+    }
+
+    static void Leave() => EventSystem.PointerOver.Clear();
+
+    static void Release()
+    {
+        Leave();
+        if (pressed == null || pressed.pointerPress == null) return;
+        foreach (IPointerUpHandler h in pressed.pointerPress.GetComponents<IPointerUpHandler>()) h.OnPointerUp(pressed);
+        pressed = null;
     }
 }

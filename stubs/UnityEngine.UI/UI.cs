@@ -26,8 +26,15 @@ namespace UnityEngine.Events
         {
             if (target == null) return;
             object[] args = hasArgument ? new[] { argument is Object o && o == null ? null : argument } : eventArgs;
-            MethodInfo m = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-                .First(mi => mi.Name == methodName && mi.GetParameters().Length == args.Length);
+            MethodInfo[] methods = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+                .Where(mi => mi.Name == methodName).ToArray();
+            // A method without parameters takes no part of the event's own argument.
+            MethodInfo m = methods.FirstOrDefault(mi => mi.GetParameters().Length == args.Length);
+            if (m == null && !hasArgument)
+            {
+                m = methods.First(mi => mi.GetParameters().Length == 0);
+                args = new object[0];
+            }
             // The inspector hands a slider's float to an int parameter as a whole number.
             ParameterInfo[] parameters = m.GetParameters();
             for (int i = 0; i < args.Length; i++)
