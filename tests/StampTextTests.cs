@@ -82,6 +82,18 @@ public class StampTextTests
     }
 
     [Fact]
+    public void AnEraserTapOnAStampHidesItUndoably()
+    {
+        OpenWith("StampButton");
+        Run("press crabs_1", "move 540 1000", "up 540 1000", "frames 2", "click DeselectStampButton", "click EraserButton");
+        Run("press StampImage", "up 540 1000", "frames 1");
+        Assert.Empty(Stamps);
+        Assert.Equal(UndoAction.RemoveStamp, TopOfUndo);
+        Run("click UndoButton");
+        Assert.Single(Stamps);
+    }
+
+    [Fact]
     public void AStampStaysOnThePage()
     {
         OpenWith("StampButton");
