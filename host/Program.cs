@@ -73,11 +73,13 @@ public static class Program
         }
         catch (Exception e) { Debug.LogException(e); }
         Engine.Step();
+        if (releasing) Leave();
     }
 
     // The object the pointer went down on: it is under the pointer until the pointer moves, and it hears the
     // pointer go up wherever that happens, as Unity's event system does.
     static PointerEventData pressed;
+    static bool releasing;
 
     // The pointer goes down on the named object, as a finger on it would; a click also lifts it there.
     static void Press(string name, bool release)
@@ -92,15 +94,21 @@ public static class Program
         if (!release) return;
         Engine.Step();
         Input.SetPointer(position, false);
-        foreach (IPointerClickHandler h in target.GetComponents<IPointerClickHandler>()) h.OnPointerClick(pressed);
+        PointerEventData data = pressed;
         Release();
+        foreach (IPointerClickHandler h in target.GetComponents<IPointerClickHandler>()) h.OnPointerClick(data);
     }
 
-    static void Leave() => EventSystem.PointerOver.Clear();
+    static void Leave()
+    {
+        releasing = false;
+        EventSystem.PointerOver.Clear();
+    }
 
+    // The pressed object hears the pointer go up; what is under the pointer stays so for the frame.
     static void Release()
     {
-        Leave();
+        releasing = true;
         if (pressed == null || pressed.pointerPress == null) return;
         foreach (IPointerUpHandler h in pressed.pointerPress.GetComponents<IPointerUpHandler>()) h.OnPointerUp(pressed);
         pressed = null;

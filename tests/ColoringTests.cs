@@ -103,7 +103,7 @@ public class ColoringTests
         Assert.Equal(UndoAction.CreateLine, TopOfUndo);
         float width = stroke.lineWidth;
 
-        Run("click LineStyle_spray");
+        Run("click LineStyleButton", "click LineStyle_spray");
         Find<UnityEngine.UI.Slider>("LineThicknessSlider").value = 50;
         Drag(300, 1300, 400, 1350, 500, 1400);
         Assert.Equal("spray", LastLine(lines).texture.name);

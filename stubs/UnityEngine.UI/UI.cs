@@ -29,7 +29,9 @@ namespace UnityEngine.Events
             MethodInfo[] methods = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
                 .Where(mi => mi.Name == methodName).ToArray();
             // A method without parameters takes no part of the event's own argument.
-            MethodInfo m = methods.FirstOrDefault(mi => mi.GetParameters().Length == args.Length);
+            MethodInfo m = methods.FirstOrDefault(mi => mi.GetParameters().Length == args.Length
+                && mi.GetParameters().Select((p, i) => args[i] == null || p.ParameterType.IsInstanceOfType(args[i])).All(fits => fits))
+                ?? methods.FirstOrDefault(mi => mi.GetParameters().Length == args.Length);
             if (m == null && !hasArgument)
             {
                 m = methods.First(mi => mi.GetParameters().Length == 0);

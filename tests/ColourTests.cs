@@ -1,0 +1,123 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+using static SceneFixture;
+
+[Collection("Scene")]
+public class ColourTests
+{
+    static DrawerMain Drawer => DrawerMain.Instance;
+    static Color ImageColor(string name) => Find<Image>(name).color;
+    static GameObject[] HistoryPencils => GameObject.Find("ColoringPencilsContainer").GetComponentsInChildren<PushDown>().Select(p => p.gameObject).Where(p => p.name == "CustomColor").ToArray();
+
+    [Fact]
+    public void ABarPencilColoursTheNextFillAndTheRainbowPencilTheLine()
+    {
+        OpenFirstPage();
+        Run("click Pencil0");
+        Assert.Equal(Color.red, Drawer.CurColor);
+        Assert.Equal(Color.red, ImageColor("CurrentColor"));
+        Tap(540, 1000);
+        Assert.Equal(Color.red, GameObject.FindGameObjectsWithTag("FillObject").First(f => f.GetComponent<SpriteRenderer>().sprite != null).GetComponent<SpriteRenderer>().color);
+
+        Run("click LineButton", "click RainbowBackground");
+        Assert.True(Find<LineDrawer>("lineDrawerObject").UseRainbow);
+    }
+
+    [Fact]
+    public void ATintOfThePencilBecomesTheColourAndJoinsTheHistory()
+    {
+        OpenFirstPage();
+        Run("click Pencil5", "click TintButton");
+        Assert.True(ShowExtendBar.Instance.IsShown);
+        Color blue = Color.blue;
+        Assert.Equal(Color.Lerp(Color.white, blue, 0.16f * 0.93f), ImageColor("Tint0"));
+        Assert.Equal(Color.Lerp(blue, Color.black, 0.16f + 0.14f * 11 - 1), ImageColor("Tint11"), new ColorComparer());
+
+        Run("click Tint2", "frames 2");
+        Assert.Equal(ImageColor("Tint2"), Drawer.CurColor);
+        Assert.False(ShowExtendBar.Instance.IsShown);
+        GameObject pencil = Assert.Single(HistoryPencils);
+        Assert.Equal(Drawer.CurColor, pencil.GetComponent<Image>().color);
+
+        Run("click Pencil5", "click TintButton", "click Tint2", "frames 2");
+        Assert.Single(HistoryPencils);
+    }
+
+    [Fact]
+    public void ThePickersColourBecomesTheColour()
+    {
+        OpenFirstPage();
+        Run("click ColorPickerButton");
+        Assert.Equal(PopupType.ColorPicker, PopupScreen.CurrentlyOpenPopup);
+        Color chosen = new Color(0.2f, 0.6f, 0.4f);
+        Find<uCP.ColorPicker>("PopupColorPicker").color = chosen;
+        Find<Image>("NewColor").color = chosen;
+        Run("click ColorPickerOk");
+        Assert.Equal(chosen, Drawer.CurColor);
+        Assert.Equal(chosen, ImageColor("OldColorPart1"));
+        Assert.Equal(PopupType.none, PopupScreen.CurrentlyOpenPopup);
+        Assert.Contains(HistoryPencils, p => p.GetComponent<Image>().color == chosen);
+    }
+
+    [Fact]
+    public void HistoryIsKeptPerPageAndReadBack()
+    {
+        OpenFirstPage();
+        Run("click Pencil1", "click TintButton", "click Tint3");
+        Color first = ImageColor("Tint3");
+        Run("click Pencil3", "click TintButton", "click Tint8", "frames 2");
+        Color second = ImageColor("Tint8");
+        MainColorBarController.Instance.SaveColorHistory("history-page");
+        string saved = PlayerPrefs.GetString("history-page-colorhystory");
+        Assert.Matches("^[0-9A-F]{8},[0-9A-F]{8}$", saved);
+
+        OpenFirstPage();
+        Assert.Empty(HistoryPencils);
+        MainColorBarController.Instance.LoadColorHystory("history-page");
+        Assert.Equal(2, HistoryPencils.Length);
+        Assert.Equal((Color32)second, (Color32)Drawer.CurColor);
+        Assert.Contains(HistoryPencils, p => (Color32)p.GetComponent<Image>().color is Color32 c && c.r == ((Color32)first).r && c.g == ((Color32)first).g);
+    }
+
+    [Fact]
+    public void AHistoryPencilHeldAndDroppedOnTheBinGoes()
+    {
+        OpenFirstPage();
+        Run("click Pencil2", "click TintButton", "click Tint4", "frames 2");
+        Assert.Single(HistoryPencils);
+        Run("press CustomColor", "frames 60");
+        GameObject bin = GameObject.Find("PencilBin");
+        Assert.NotNull(bin);
+        EventSystem.PointerOver.Add(bin);
+        Run("up 300 200", "frames 2");
+        Assert.Empty(HistoryPencils);
+    }
+
+    [Fact]
+    public void TheSimpleBarServesWhenTheSettingSaysSo()
+    {
+        PlayerPrefs.SetInt("UseComplexColorBar", 0);
+        MainColorBarController.Instance.InitColorBar();
+        try
+        {
+            OpenFirstPage();
+            Assert.False(GameObject.Find("ComplexColorbar"));
+            Run("click SimplePencil3");
+            Assert.Equal(Color.green, Drawer.CurColor);
+        }
+        finally
+        {
+            PlayerPrefs.SetInt("UseComplexColorBar", 1);
+            MainColorBarController.Instance.InitColorBar();
+        }
+    }
+
+    sealed class ColorComparer : System.Collections.Generic.IEqualityComparer<Color>
+    {
+        public bool Equals(Color a, Color b) => (Color32)a is Color32 x && (Color32)b is Color32 y && x.r == y.r && x.g == y.g && x.b == y.b && x.a == y.a;
+        public int GetHashCode(Color c) => 0;
+    }
+}
