@@ -457,6 +457,11 @@ public class Coloring : Singleton<Coloring> {
 		WindowManager.instance.ActivateDrawingToolButton("Fill", false);
 
 		MainColorBarController.Instance.ResetColorBar();
+		// The reset empties the history, so a saved drawing's history is restored once those pencils are gone.
+		if (currentType == ColoringPageTypes.LoadedColoringPage || currentType == ColoringPageTypes.ColoredLoadedMandala) {
+			yield return 0;
+			MainColorBarController.Instance.LoadColorHystory(name);
+		}
 		MainColorBarController.Instance.ShowColorScrollExample();
 
 		if (SettingsTheme.DoShowZoomExplain) {

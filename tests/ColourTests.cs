@@ -63,23 +63,24 @@ public class ColourTests
     }
 
     [Fact]
-    public void HistoryIsKeptPerPageAndReadBack()
+    public void HistorySurvivesLeavingAndReopeningThePage()
     {
         OpenFirstPage();
         Run("click Pencil1", "click TintButton", "click Tint3");
         Color first = ImageColor("Tint3");
         Run("click Pencil3", "click TintButton", "click Tint8", "frames 2");
         Color second = ImageColor("Tint8");
-        MainColorBarController.Instance.SaveColorHistory("history-page");
-        string saved = PlayerPrefs.GetString("history-page-colorhystory");
-        Assert.Matches("^[0-9A-F]{8},[0-9A-F]{8}$", saved);
+        Tap(540, 1000);
+        Run("click HomeButton", "frames 10");
+        string saved = PlayerPrefs.GetString(Coloring.Instance.Name + "-colorhystory");
+        Assert.Equal(string.Join(",", new[] { second, first }.Select(c => { Color32 x = c; return $"{x.r:X2}{x.g:X2}{x.b:X2}{x.a:X2}"; })), saved);
 
         OpenFirstPage();
         Assert.Empty(HistoryPencils);
-        MainColorBarController.Instance.LoadColorHystory("history-page");
-        Assert.Equal(2, HistoryPencils.Length);
+        Home();
+        Run("click galleryButton", "click SavedDrawingThumbnail(Clone)", "frames 40");
+        Assert.Equal(new[] { (Color32)second, (Color32)first }, HistoryPencils.Select(p => (Color32)p.GetComponent<Image>().color));
         Assert.Equal((Color32)second, (Color32)Drawer.CurColor);
-        Assert.Contains(HistoryPencils, p => (Color32)p.GetComponent<Image>().color is Color32 c && c.r == ((Color32)first).r && c.g == ((Color32)first).g);
     }
 
     [Fact]

@@ -37,7 +37,7 @@ public sealed class SceneFixture
     public static void OpenFirstPage()
     {
         Home();
-        Run("click ColoringPageThumbnail(Clone)", "frames 30");
+        Run("click NewColoringButton", "click ColoringPageThumbnail(Clone)", "frames 30");
     }
 
     public static void Tap(float x, float y) => Run($"down {x} {y}", $"up {x} {y}");

@@ -108,8 +108,29 @@ namespace UnityEngine
             foreach (Transform child in t.children.ToList()) Collect(child, found, includeInactive);
         }
 
-        public static GameObject Find(string name) =>
-            Engine.GameObjects.FirstOrDefault(g => g.name == name && g.activeInHierarchy);
+        // Searches the hierarchy depth first, children in sibling order; a name with '/' is a path.
+        public static GameObject Find(string name)
+        {
+            string[] path = name.Split('/');
+            foreach (GameObject root in Engine.GameObjects.Where(g => g.transform.parent == null && g.activeSelf))
+            {
+                GameObject found = Search(root.transform, path[0]);
+                Transform t = found == null || path.Length == 1 ? found?.transform : found.transform.Find(string.Join("/", path.Skip(1)));
+                if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
+            }
+            return null;
+        }
+        static GameObject Search(Transform t, string name)
+        {
+            if (!t.gameObject.activeSelf) return null;
+            if (t.name == name) return t.gameObject;
+            foreach (Transform child in t.children)
+            {
+                GameObject found = Search(child, name);
+                if (found != null) return found;
+            }
+            return null;
+        }
         public static GameObject FindWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
         public static GameObject[] FindGameObjectsWithTag(string tag) =>
             Engine.GameObjects.Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
