@@ -718,7 +718,7 @@ public class SaveLoad : Singleton<SaveLoad>
     {
         Dictionary<string, DateTime> def = new Dictionary<string, DateTime>();
 
-        IEnumerable<string> defFileNames = DrarodexIO.GetFileList(SUB_DIRECTORY_CREATED_MANDALA_CLEAN, "*_total.*");
+        IEnumerable<string> defFileNames = DrarodexIO.GetFileList(SUB_DIRECTORY_CREATED_MANDALA_CLEAN, "*_thumb.*");
         if (defFileNames != null)
         {
             foreach (var fileName in defFileNames)

@@ -17,6 +17,7 @@ public class SplashLoader : MonoBehaviour
 		// One frame, so that every other object has run its Start.
 		yield return null;
 		MainColorBarController.Instance.InitColorBar();
+		WindowManager.instance.SetDesignButtonOnIndex();
 		InitColoringpageIndex.instance.LoadColoringpageThumbnails();
 		if (splashScreen != null)
 		{

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -30,14 +31,18 @@ public sealed class SceneFixture
     public static void Home()
     {
         for (int i = 0; i < 5 && (WindowManager.instance.ActivePage != "index" || PopupScreen.CurrentlyOpenPopup != PopupType.none); i++)
-            Run("key escape", "frames 10");
+            Run(PopupScreen.CurrentlyOpenPopup == PopupType.SaveMandalaGoingHome ? "click SaveMandalaNo" : "key escape", "frames 10");
         Assert.Equal("index", WindowManager.instance.ActivePage);
     }
 
+    // The first delivered page of the index; designs made in the creator come before it.
     public static void OpenFirstPage()
     {
         Home();
-        Run("click NewColoringButton", "click ColoringPageThumbnail(Clone)", "frames 30");
+        Run("click NewColoringButton");
+        ColoringPageThumbnail page = GameObject.Find("ClearColoringpageLayoutGroup").GetComponentsInChildren<ColoringPageThumbnail>().First(t => !t.IsCreatedMandala);
+        page.GetComponent<UnityEngine.UI.Button>().OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
+        Run("frames 30");
     }
 
     public static void Tap(float x, float y) => Run($"down {x} {y}", $"up {x} {y}");
