@@ -93,6 +93,9 @@ namespace UnityEngine.Purchasing
             if (p != null) current.listener.ProcessPurchase(new PurchaseEventArgs { purchasedProduct = p });
         }
 
+        // For tests only: the product is no longer bought.
+        public static void RevokeForTest(string productId) => receipts.Remove(productId);
+
         sealed class ExtensionProvider : IExtensionProvider { }
 
         sealed class StoreController : IStoreController
