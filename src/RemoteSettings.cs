@@ -20,7 +20,7 @@ public class RemoteSettings : MonoBehaviour
     public delegate void onRemoteSettingsRetrieved();
 
     /// <summary>
-    /// Declared but never invoked here, so subscribers are not told when values load.
+    /// Raised on the main thread once fetched values are loaded.
     /// </summary>
     public static onRemoteSettingsRetrieved OnRemoteSettingsRetrieved;
     public bool IsDataRetrievedFromFirebase;
@@ -33,6 +33,16 @@ public class RemoteSettings : MonoBehaviour
     {
         // Settings stay at their defaults until Firebase reports ready.
         AnalyticsHandler.OnFirebaseInitialized += InitializeRemoteSettings;
+    }
+
+    void Update()
+    {
+        // The fetch completes off the main thread, so its subscribers are told here.
+        if (IsDataRetrievedFromFirebase)
+        {
+            IsDataRetrievedFromFirebase = false;
+            if (OnRemoteSettingsRetrieved != null) OnRemoteSettingsRetrieved();
+        }
     }
 
     void OnApplicationFocus(bool focus)

@@ -63,7 +63,7 @@ namespace VoxelBusters.NativePlugins
         {
             notification.id = (++nextId).ToString();
             Scheduled.Add(notification);
-            Console.WriteLine("[Notifications] scheduled " + notification.id + " at " + notification.FireDate.ToString("u") + ": " + notification.AlertBody);
+            Console.WriteLine("[Notifications] scheduled " + notification.id + " at " + notification.FireDate.ToString("u") + ", title " + notification.AndroidProperties?.ContentTitle + ": " + notification.AlertBody);
             return notification.id;
         }
 
