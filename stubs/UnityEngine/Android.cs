@@ -33,9 +33,12 @@ namespace UnityEngine
         public T GetStatic<T>(string fieldName) => AndroidJavaClass.Static<T>(className, fieldName);
 
         public void Call(string methodName, params object[] args) => Invoke(methodName, args);
-        public T Call<T>(string methodName, params object[] args) => (T)Invoke(methodName, args ?? new object[] { null });
+        public T Call<T>(string methodName, params object[] args) => Answer<T>(Invoke(methodName, args ?? new object[] { null }));
         public void CallStatic(string methodName, params object[] args) => AndroidJavaClass.InvokeStatic(className, methodName, args);
-        public T CallStatic<T>(string methodName, params object[] args) => (T)AndroidJavaClass.InvokeStatic(className, methodName, args);
+        public T CallStatic<T>(string methodName, params object[] args) => Answer<T>(AndroidJavaClass.InvokeStatic(className, methodName, args));
+
+        // A call the table does not answer gives Java's default.
+        static T Answer<T>(object value) => value == null ? default : (T)value;
 
         object Invoke(string method, object[] args)
         {
