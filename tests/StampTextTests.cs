@@ -129,6 +129,8 @@ public class StampTextTests
         Run("click BoldButton", "frames 2");
         Assert.Equal("Underline", text.FontStyle);
 
+        Run("click FontMother(Clone)", "frames 3");
+        Assert.Equal("Comic SDF", text.Font);
         Drawer.ChangeCurColor(Color.red);
         Assert.Equal(Color.red, text.TextColor);
         Find<UnityEngine.UI.Slider>("OutlineSlider").value = 0.3f;
