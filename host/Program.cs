@@ -81,15 +81,20 @@ public static class Program
     static PointerEventData pressed;
     static bool releasing;
 
-    // The pointer goes down on the named object, as a finger on it would; a click also lifts it there.
+    // The pointer goes down on the named object, as a finger on it would, or moves onto it while down; a click
+    // also lifts it there.
     static void Press(string name, bool release)
     {
         GameObject target = GameObject.Find(name);
         if (target == null) { Console.WriteLine("No active object named " + name); return; }
         Vector2 position = target.transform.position;
-        pressed = new PointerEventData(EventSystem.current) { position = position, pointerPress = target };
+        // With the pointer already down, the finger moves onto the object: nothing is pressed anew.
+        bool moving = pressed != null && Input.GetMouseButton(0);
+        EventSystem.PointerOver.Clear();
         EventSystem.PointerOver.Add(target);
         Input.SetPointer(position, true);
+        if (moving) return;
+        pressed = new PointerEventData(EventSystem.current) { position = position, pointerPress = target };
         foreach (IPointerDownHandler h in target.GetComponents<IPointerDownHandler>()) h.OnPointerDown(pressed);
         if (!release) return;
         Engine.Step();
@@ -109,8 +114,9 @@ public static class Program
     static void Release()
     {
         releasing = true;
-        if (pressed == null || pressed.pointerPress == null) return;
-        foreach (IPointerUpHandler h in pressed.pointerPress.GetComponents<IPointerUpHandler>()) h.OnPointerUp(pressed);
+        PointerEventData data = pressed;
         pressed = null;
+        if (data == null || data.pointerPress == null) return;
+        foreach (IPointerUpHandler h in data.pointerPress.GetComponents<IPointerUpHandler>()) h.OnPointerUp(data);
     }
 }

@@ -1,6 +1,5 @@
 using System.Linq;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 using static SceneFixture;
@@ -90,10 +89,8 @@ public class ColourTests
         Run("click Pencil2", "click TintButton", "click Tint4", "frames 2");
         Assert.Single(HistoryPencils);
         Run("press CustomColor", "frames 60");
-        GameObject bin = GameObject.Find("PencilBin");
-        Assert.NotNull(bin);
-        EventSystem.PointerOver.Add(bin);
-        Run("up 300 200", "frames 2");
+        Assert.NotNull(GameObject.Find("PencilBin"));
+        Run("press PencilBin", "up 0 0", "frames 2");
         Assert.Empty(HistoryPencils);
     }
 
