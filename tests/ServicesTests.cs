@@ -133,9 +133,9 @@ public class ServicesTests
 
         Home();
         Run("frames 3100");
-        Assert.Equal(SleepTimeout.SystemSetting, Screen.sleepTimeout);
+        Assert.Equal(-2, Screen.sleepTimeout);
         Run("down 10 10", "up 10 10", "frames 310");
-        Assert.Equal(SleepTimeout.NeverSleep, Screen.sleepTimeout);
+        Assert.Equal(-1, Screen.sleepTimeout);
     }
 
     [Fact]

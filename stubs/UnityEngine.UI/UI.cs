@@ -93,23 +93,13 @@ namespace UnityEngine.UI
     public class Graphic : MonoBehaviour
     {
         public Color color = Color.white;
-        public bool raycastTarget = true;
-        public Material material;
         public RectTransform rectTransform => (RectTransform)transform;
     }
 
     public class Image : Graphic
     {
         public Sprite sprite;
-        public Sprite overrideSprite;
-        public float fillAmount = 1f;
-        public bool preserveAspect;
         public float alphaHitTestMinimumThreshold;
-    }
-
-    public class RawImage : Graphic
-    {
-        public Texture texture;
     }
 
     public class Text : Graphic
@@ -117,14 +107,11 @@ namespace UnityEngine.UI
         public string text = "";
         public Font font;
         public int fontSize = 14;
-        public FontStyle fontStyle;
-        public TextAnchor alignment;
     }
 
     public class Selectable : MonoBehaviour
     {
         public bool interactable = true;
-        public Graphic targetGraphic;
     }
 
     public class Button : Selectable, IPointerClickHandler
@@ -198,8 +185,6 @@ namespace UnityEngine.UI
     {
         [Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
         public ScrollRectEvent onValueChanged = new ScrollRectEvent();
-        public RectTransform content;
-        public bool horizontal = true, vertical = true;
         public float decelerationRate = 0.135f;
         public Vector2 velocity;
         [SerializeField] Vector2 m_NormalizedPosition;
@@ -229,7 +214,6 @@ namespace UnityEngine.UI
     {
         [Serializable] public class OnChangeEvent : UnityEvent<string> { }
         public OnChangeEvent onValueChanged = new OnChangeEvent();
-        public OnChangeEvent onEndEdit = new OnChangeEvent();
         public Text textComponent;
         [SerializeField] string m_Text = "";
         public string text
@@ -247,13 +231,12 @@ namespace UnityEngine.UI
 
     public class LayoutElement : MonoBehaviour
     {
-        public float minWidth = -1, minHeight = -1, preferredWidth = -1, preferredHeight = -1, flexibleWidth = -1, flexibleHeight = -1;
+        public float minWidth = -1, minHeight = -1;
     }
 
     public class LayoutGroup : MonoBehaviour
     {
         public RectOffset padding = new RectOffset();
-        public TextAnchor childAlignment;
     }
 
     public class HorizontalOrVerticalLayoutGroup : LayoutGroup
@@ -263,15 +246,10 @@ namespace UnityEngine.UI
 
     public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
     public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
-    public class GridLayoutGroup : LayoutGroup { public Vector2 cellSize, spacing; }
-    public class ContentSizeFitter : MonoBehaviour { }
-    public class Mask : MonoBehaviour { }
-    public class CanvasScaler : MonoBehaviour { }
 }
 
 namespace UnityEngine
 {
-    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
     public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
 
     [Serializable]
@@ -279,19 +257,6 @@ namespace UnityEngine
     {
         public int left, right, top, bottom;
         public int horizontal => left + right;
-        public int vertical => top + bottom;
-    }
-
-    public sealed class Canvas : Behaviour
-    {
-        public int sortingOrder;
-        public string sortingLayerName = "Default";
-    }
-
-    public sealed class CanvasGroup : Behaviour
-    {
-        public float alpha = 1f;
-        public bool interactable = true, blocksRaycasts = true;
     }
 }
 
@@ -325,8 +290,6 @@ namespace UnityEngine.EventSystems
     {
         public static EventSystem current => Object.FindObjectOfType<EventSystem>();
         public int pixelDragThreshold = 10;
-        public GameObject currentSelectedGameObject { get; private set; }
-        public void SetSelectedGameObject(GameObject selected) => currentSelectedGameObject = selected;
 
         // What the pointer is over. Nothing is laid out, so this is empty unless a test sets it.
         public static readonly List<GameObject> PointerOver = new List<GameObject>();
@@ -335,7 +298,6 @@ namespace UnityEngine.EventSystems
             raycastResults.Clear();
             raycastResults.AddRange(PointerOver.Where(g => g != null && g.activeInHierarchy).Select(g => new RaycastResult { gameObject = g }));
         }
-        public bool IsPointerOverGameObject() => PointerOver.Any(g => g != null && g.activeInHierarchy);
     }
 
     public enum EventTriggerType { PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick, Drag, Drop }

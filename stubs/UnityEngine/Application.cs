@@ -19,7 +19,6 @@ namespace UnityEngine
         Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown
     }
     public enum KeyCode { None = 0, Escape = 27 }
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
     public static class Application
     {
@@ -64,17 +63,9 @@ namespace UnityEngine
         public static Resolution currentResolution => new Resolution { width = width, height = height };
     }
 
-    public static class SleepTimeout
-    {
-        public const int NeverSleep = -1;
-        public const int SystemSetting = -2;
-    }
-
     public struct Touch
     {
-        public int fingerId;
         public Vector2 position;
-        public TouchPhase phase;
     }
 
     public static class Input
@@ -100,13 +91,13 @@ namespace UnityEngine
             mouseHeld = held;
             mousePosition = position;
             touches.Clear();
-            if (held) touches.Add(new Touch { fingerId = 0, position = position, phase = mouseDown ? TouchPhase.Began : TouchPhase.Moved });
+            if (held) touches.Add(new Touch { position = position });
         }
 
         public static void SetTouches(params Vector2[] positions)
         {
             touches.Clear();
-            for (int i = 0; i < positions.Length; i++) touches.Add(new Touch { fingerId = i, position = positions[i], phase = TouchPhase.Moved });
+            foreach (Vector2 p in positions) touches.Add(new Touch { position = p });
             if (positions.Length > 0) { mouseDown |= !mouseHeld; mouseHeld = true; mousePosition = positions[0]; }
             else { mouseUp |= mouseHeld; mouseHeld = false; }
         }
@@ -137,8 +128,6 @@ namespace UnityEngine
     {
         public static string operatingSystem => "Android OS 13 / API-33";
         public static int systemMemorySize => 4096;
-        public static string deviceModel => "Stand-in phone";
-        public static string deviceUniqueIdentifier => "stand-in-device";
     }
 
     public static class PlayerPrefs
@@ -189,8 +178,6 @@ namespace UnityEngine
         public static float GetFloat(string key, float defaultValue = 0f) => Values.TryGetValue(key, out object v) && v is float f ? f : defaultValue;
         public static string GetString(string key, string defaultValue = "") => Values.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
     }
-
-    public enum LogType { Error, Assert, Warning, Log, Exception }
 
     public static class Debug
     {

@@ -40,17 +40,13 @@ namespace UnityEngine
 
         // Row 0 is the bottom row, as in Unity.
         public Color32[] GetPixels32() => (Color32[])pixels.Clone();
-        public Color[] GetPixels() => pixels.Select(p => (Color)p).ToArray();
         public void SetPixels32(Color32[] colors) => Array.Copy(colors, pixels, Math.Min(colors.Length, pixels.Length));
-        public void SetPixels(Color[] colors) => SetPixels32(colors.Select(c => (Color32)c).ToArray());
-        public Color GetPixel(int x, int y) => pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)];
         public void SetPixel(int x, int y, Color c)
         {
             if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = c;
         }
         public void Apply() { }
         public void Apply(bool updateMipmaps) { }
-        public bool Resize(int w, int h) { width = w; height = h; pixels = new Color32[w * h]; return true; }
 
         public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps = true)
         {
@@ -135,7 +131,6 @@ namespace UnityEngine
             this.height = height;
             pixels = new Color32[width * height];
         }
-        public void Release() { }
     }
 
     public sealed class Sprite : Object
@@ -143,15 +138,11 @@ namespace UnityEngine
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
         public Vector2 pivot { get; private set; }
-        public float pixelsPerUnit { get; private set; }
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f) =>
-            new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), pixelsPerUnit = pixelsPerUnit, name = texture.name };
+            new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), name = texture.name };
     }
 
-    public class Shader : Object
-    {
-        public static Shader Find(string name) => new Shader { name = name };
-    }
+    public class Shader : Object { }
 
     public class Material : Object
     {
@@ -159,7 +150,6 @@ namespace UnityEngine
         public Color color = Color.white;
         public Texture mainTexture;
         public Material(Shader shader) { this.shader = shader; }
-        public Material(Material source) { shader = source.shader; color = source.color; mainTexture = source.mainTexture; name = source.name; }
     }
 
     public class Renderer : Component
@@ -168,27 +158,21 @@ namespace UnityEngine
         public string sortingLayerName = "Default";
         public int sortingOrder;
         public Material material;
-        public Material sharedMaterial { get => material; set => material = value; }
     }
 
     public sealed class SpriteRenderer : Renderer
     {
         public Sprite sprite;
         public Color color = Color.white;
-        public bool flipX, flipY;
     }
 
     public sealed class MeshRenderer : Renderer { }
 
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
-
     public sealed class Camera : Behaviour
     {
         public float orthographicSize = 5f;
-        public bool orthographic = true;
         public int cullingMask = -1;
         public Color backgroundColor = Color.white;
-        public CameraClearFlags clearFlags = CameraClearFlags.SolidColor;
         public RenderTexture targetTexture;
         public static Camera main => Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.CompareTag("MainCamera"));
 
