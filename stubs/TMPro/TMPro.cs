@@ -15,7 +15,6 @@ namespace TMPro
     {
         // The characters the font holds.
         public string characters = "";
-        public Material material;
         public bool HasCharacter(char character) => characters.IndexOf(character) >= 0;
     }
 

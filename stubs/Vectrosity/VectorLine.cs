@@ -21,7 +21,6 @@ namespace Vectrosity
         public Texture texture;
         public string endCap;
         public float textureScale;
-        public int drawStart;
         public int drawEnd;
         public int endPointsUpdate;
         public float maxWeldDistance;
@@ -47,9 +46,6 @@ namespace Vectrosity
             rectTransformObject = new GameObject(name);
         }
 
-        public string name => rectTransformObject.name;
-        public RectTransform rectTransform => (RectTransform)rectTransformObject.transform;
-
         public static void SetEndCap(string name, EndCap capType, Texture2D lineTexture, Texture2D capTexture) =>
             endCaps[name] = new[] { lineTexture, capTexture };
 
@@ -67,8 +63,6 @@ namespace Vectrosity
             if (rectTransformObject != null && rectTransformObject.GetComponent<MeshRenderer>() == null)
                 rectTransformObject.AddComponent<MeshRenderer>();
         }
-
-        public void Draw() => Draw3D();
 
         public void MakeSpline(Vector3[] splinePoints, int segments, int index) => MakeSpline(splinePoints, segments, index, false);
 
