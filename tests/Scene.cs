@@ -16,6 +16,7 @@ public sealed class SceneFixture
     public SceneFixture()
     {
         Directory.CreateDirectory(DataPath);
+        AppDomain.CurrentDomain.ProcessExit += (sender, args) => Directory.Delete(DataPath, true);
         Program.Start("--data", DataPath);
         Program.Execute("frames 30");
     }

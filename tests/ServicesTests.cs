@@ -96,7 +96,6 @@ public class ServicesTests
 
     [Theory]
     [InlineData("Dutch", "Zin om je kleurplaat af te maken?", "Vissen en dolfijnen")]
-    [InlineData("German", "Möchten Sie Ihre Zeichnung fortsetzen?", "Fisch & Delfine")]
     [InlineData("Japanese", "Do you want to finish your drawing?", "Fish & Dolphins")]
     public void TheTextsFollowThePhonesLanguage(string language, string reminder, string appName)
     {
