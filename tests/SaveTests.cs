@@ -92,7 +92,10 @@ public class SaveTests
         string name = DrawAndGoBack();
         Run("click galleryButton");
         ColoringPageThumbnail tile = NewestTile;
-        Run("click delete");
+        Run("click share");
+        Assert.Equal(PopupType.ShareFromGallery, PopupScreen.CurrentlyOpenPopup);
+        Assert.Same(tile, ColoringPageThumbnail.activeThumbnail);
+        Run("click ShareFromGalleryClose", "click delete");
         Assert.Equal(PopupType.DeleteDrawingFromGallery, PopupScreen.CurrentlyOpenPopup);
         Run("click DeleteDrawingYes");
         Assert.False(tile.gameObject.activeSelf);
