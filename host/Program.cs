@@ -1,11 +1,13 @@
 // The start: does Unity's part and no more. It sets the screen, the data folder, the language and the
 // reachability, loads the scene, then runs frames and reads one input command a line from standard input.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
 
 public static class Program
 {
@@ -52,6 +54,7 @@ public static class Program
                 case "release": Input.SetTouches(); Release(); break;
                 case "press": Press(rest, false); break;
                 case "click": Press(rest, true); break;
+                case "set": Set(rest.Substring(0, rest.LastIndexOf(' ')), rest.Substring(rest.LastIndexOf(' ') + 1)); break;
                 case "key": if (rest == "escape") Input.PressKey(KeyCode.Escape); break;
                 case "type":
                     if (TouchScreenKeyboard.current != null)
@@ -61,10 +64,12 @@ public static class Program
                         TouchScreenKeyboard.current.done = true;
                     }
                     break;
+                // As on an Android phone: the pause, then the focus.
                 case "pause":
                 case "resume":
                     Engine.Broadcast("OnApplicationPause", p[0] == "pause");
                     if (p[0] == "pause") PlayerPrefs.Save();
+                    Engine.Broadcast("OnApplicationFocus", p[0] == "resume");
                     break;
                 case "quit": Application.Quit(); break;
                 case "": return;
@@ -85,8 +90,8 @@ public static class Program
     // also lifts it there.
     static void Press(string name, bool release)
     {
-        GameObject target = GameObject.Find(name);
-        if (target == null) { Console.WriteLine("No active object named " + name); return; }
+        GameObject target = Find(name);
+        if (target == null) return;
         Vector2 position = target.transform.position;
         // With the pointer already down, the finger moves onto the object: nothing is pressed anew.
         bool moving = pressed != null && Input.GetMouseButton(0);
@@ -102,6 +107,37 @@ public static class Program
         PointerEventData data = pressed;
         Release();
         foreach (IPointerClickHandler h in target.GetComponents<IPointerClickHandler>()) h.OnPointerClick(data);
+    }
+
+    // The named object; NAME[N] is the Nth active match, from 1, in the order GameObject.Find searches.
+    static GameObject Find(string name)
+    {
+        int open = name.EndsWith("]") ? name.LastIndexOf('[') : -1;
+        GameObject found = open < 0 ? GameObject.Find(name) : UnityEngine.Object.FindObjectsOfType<GameObject>()
+            .Where(g => g.transform.parent == null).SelectMany(g => Subtree(g.transform)).Select(t => t.gameObject)
+            .Where(g => g.activeInHierarchy && Matches(g.transform, name.Substring(0, open).Split('/')))
+            .ElementAtOrDefault(int.Parse(name.Substring(open + 1, name.Length - open - 2)) - 1);
+        if (found == null) Console.WriteLine("No active object named " + name);
+        return found;
+    }
+
+    static IEnumerable<Transform> Subtree(Transform t) =>
+        new[] { t }.Concat(Enumerable.Range(0, t.childCount).SelectMany(i => Subtree(t.GetChild(i))));
+
+    static bool Matches(Transform t, string[] path) =>
+        t != null && t.name == path[path.Length - 1] && (path.Length == 1 || Matches(t.parent, path[..^1]));
+
+    // A slider's value as a user's drag leaves it, or a colour (#RRGGBB) picked in a colour picker.
+    static void Set(string name, string value)
+    {
+        GameObject target = Find(name);
+        if (target == null) return;
+        if (value.StartsWith("#"))
+        {
+            int rgb = Convert.ToInt32(value.Substring(1), 16);
+            target.GetComponent<uCP.ColorPicker>().color = new Color32((byte)(rgb >> 16), (byte)(rgb >> 8), (byte)rgb, 255);
+        }
+        else target.GetComponent<Slider>().value = float.Parse(value, CultureInfo.InvariantCulture);
     }
 
     static void Leave()

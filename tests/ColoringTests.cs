@@ -27,6 +27,10 @@ public class ColoringTests
         Assert.Equal("Fish_dolphins_2", Coloring.Instance.Name);
 
         Home();
+        Run("click NewColoringButton", "click ColoringPageThumbnail(Clone)[3]", "frames 30");
+        Assert.Equal(GameObject.Find("ClearColoringpageLayoutGroup").GetComponentsInChildren<ColoringPageThumbnail>()[2].ColoringPageName, Coloring.Instance.Name);
+
+        Home();
         Run("click BlankPageButton", "frames 3");
         Assert.Equal(ColoringPageTypes.CleanClearPage, Coloring.Instance.CurrentType);
         Assert.Equal(DrawingModes.line, Drawer.ActiveDrawingMode);
@@ -104,14 +108,14 @@ public class ColoringTests
         float width = stroke.lineWidth;
 
         Run("click LineStyleButton", "click LineStyle_spray");
-        Find<UnityEngine.UI.Slider>("LineThicknessSlider").value = 50;
+        Run("set LineThicknessSlider 50");
         Drag(300, 1300, 400, 1350, 500, 1400);
         Assert.Equal("spray", LastLine(lines).texture.name);
         Assert.Equal(Mathf.Round(width / 2), LastLine(lines).lineWidth);
 
         Run("click LineStyle_rainbow");
         Assert.True(lines.UseRainbow);
-        Find<UnityEngine.UI.Slider>("LineThicknessSlider").value = 100;
+        Run("set LineThicknessSlider 100");
 
         Run("click UndoButton", "frames 1");
         Assert.False(GameObject.Find("MyLine-" + (Field<int>(lines, "lineCounter") - 1)));

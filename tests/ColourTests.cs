@@ -51,14 +51,14 @@ public class ColourTests
         OpenFirstPage();
         Run("click ColorPickerButton");
         Assert.Equal(PopupType.ColorPicker, PopupScreen.CurrentlyOpenPopup);
-        Color chosen = new Color(0.2f, 0.6f, 0.4f);
-        Find<uCP.ColorPicker>("PopupColorPicker").color = chosen;
-        Find<Image>("NewColor").color = chosen;
-        Run("click ColorPickerOk");
+        Run("set PopupColorPicker #00C0FF", "click ColorPickerOk");
+        Color chosen = new Color32(0, 0xC0, 0xFF, 255);
         Assert.Equal(chosen, Drawer.CurColor);
         Assert.Equal(chosen, ImageColor("OldColorPart1"));
         Assert.Equal(PopupType.none, PopupScreen.CurrentlyOpenPopup);
         Assert.Contains(HistoryPencils, p => p.GetComponent<Image>().color == chosen);
+        Tap(540, 1000);
+        Assert.Equal(chosen, GameObject.FindGameObjectsWithTag("FillObject").First(f => f.GetComponent<SpriteRenderer>().sprite != null).GetComponent<SpriteRenderer>().color);
     }
 
     [Fact]

@@ -153,6 +153,8 @@ public class SaveTests
         Assert.Equal(PopupType.PuzzleAskDownload, PopupScreen.CurrentlyOpenPopup);
         Run("click PuzzleDownload");
         Assert.Equal(PopupType.none, PopupScreen.CurrentlyOpenPopup);
+        // Back from the store page, the app looks for the puzzle app again.
+        Assert.Contains("Result=NotInstalled", ConsoleOf(() => Run("pause", "resume")));
     }
 
     [Fact]

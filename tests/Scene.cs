@@ -55,6 +55,17 @@ public sealed class SceneFixture
         Run($"up {xy[xy.Length - 2]} {xy[xy.Length - 1]}");
     }
 
+    // What the app logs while the action runs.
+    public static string ConsoleOf(Action action)
+    {
+        TextWriter before = Console.Out;
+        StringWriter output = new StringWriter();
+        Console.SetOut(output);
+        try { action(); }
+        finally { Console.SetOut(before); }
+        return output.ToString();
+    }
+
     // A private field, read as the inspector would show it.
     public static T Field<T>(object target, string name)
     {

@@ -12,16 +12,6 @@ public class ServicesTests
 {
     static List<CrossPlatformNotification> Scheduled => NPBinding.NotificationService.Scheduled;
 
-    static string ConsoleOf(Action action)
-    {
-        TextWriter before = Console.Out;
-        StringWriter output = new StringWriter();
-        Console.SetOut(output);
-        try { action(); }
-        finally { Console.SetOut(before); }
-        return output.ToString();
-    }
-
     [Fact]
     public void PausingSchedulesTheRemindersFromTheFirstStart()
     {

@@ -43,6 +43,8 @@ public class StampTextTests
 
         Run("click UndoButton", "frames 1");
         Assert.Equal("dolphins_1", Assert.Single(Stamps).SpriteName);
+        Run("click UndoButton", "frames 1");
+        Assert.Empty(Stamps);
     }
 
     [Fact]
@@ -133,7 +135,7 @@ public class StampTextTests
         Assert.Equal("Comic SDF", text.Font);
         Drawer.ChangeCurColor(Color.red);
         Assert.Equal(Color.red, text.TextColor);
-        Find<UnityEngine.UI.Slider>("OutlineSlider").value = 0.3f;
+        Run("set OutlineSlider 0.3");
         Assert.Equal(0.3f, text.TextField.outlineWidth);
 
         Run("click DeselectTextButton", "frames 1");

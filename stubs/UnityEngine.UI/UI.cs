@@ -92,7 +92,7 @@ namespace UnityEngine.UI
 
     public class Graphic : MonoBehaviour
     {
-        public Color color = Color.white;
+        public Color color { get; set; } = Color.white;
         public RectTransform rectTransform => (RectTransform)transform;
     }
 
