@@ -347,10 +347,12 @@ public class DrawerMain : Singleton<DrawerMain> {
 			return;
 		}
 
-		// The distance is measured only until drawing or dragging starts. After that it stays
-		// fixed, and Update's pan test relies on that frozen value.
+		// The distance and the time since the touch began are measured only until drawing or
+		// dragging starts. After that they stay fixed, and Update's pan test relies on those
+		// frozen values.
 		if (boolBeginFired && !boolDrawing && !boolDragging) {
 			this.distance  = (touchBeginPosition - touchPosition).magnitude;
+			timeSinceStartTouch = Time.realtimeSinceStartup - timeStartTouch;
 		}
 		
 		// Touches that began over the GUI never become strokes, even after moving far enough.

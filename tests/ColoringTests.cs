@@ -165,6 +165,14 @@ public class ColoringTests
         Assert.NotEqual(before, zoom.position);
         Assert.Empty(Fills);
 
+        // With the line tool, a finger held still pans instead of drawing.
+        Run("click LineButton");
+        before = zoom.position;
+        int entries = Drawer.UndoStack.Count;
+        Run("down 540 1000", "frames 20", "move 700 1000", "up 700 1000");
+        Assert.NotEqual(before, zoom.position);
+        Assert.Equal(entries, Drawer.UndoStack.Count);
+
         OpenFirstPage();
         Assert.Equal(1f, zoom.localScale.x);
     }
