@@ -41,7 +41,7 @@ public class MandalaCreator : Singleton<MandalaCreator>
             { "Freehand", new FreehandMandalaDrawer() },
             { "Mirrored", new MirroredMandalaDrawer() },
             { "StraightLine", new StraightLineMandalaDrawer() },
-            { "Point", new PointMandalaDrawer { baseName = "PointMandalaLine" } },
+            { "Point", new PointMandalaDrawer { baseName = "PointMandalaLine", curColor = Color.black } },
             { "Ellipse", new EllipseMandalaDrawer() },
             { "Diamond", new DiamondMandalaDrawer() },
             { "Triangle", new TriangleMandalaDrawer() }

@@ -62,6 +62,8 @@ public class MandalaTests
         Run("click Tool_Point", "click Segments_6");
         Drag(Centre.x + 100, Centre.y, Centre.x + 120, Centre.y, Centre.x + 140, Centre.y);
         Assert.Single(NewestLine("PointMandalaLine"));
+        List<List<VectorLine>> dots = Field<List<List<VectorLine>>>(Field<Dictionary<string, MasterMandalaDrawer>>(MandalaCreator.Instance, "drawingTools")["Point"], "vectroLines");
+        Assert.Equal(Color.black, dots[dots.Count - 2][0].color);
     }
 
     [Fact]
