@@ -620,39 +620,56 @@ public class SaveLoad : Singleton<SaveLoad>
             fetchTextureFullShare();
         }
         Util.Logging.AnalyticsHandler.LogDefaultActivityEvent(Util.Logging.AnalyticsHandler.LogType.ShareColoringPageGallery, "ShareMode", mode, -9999);
-       
+        ShareByMode(mode, Sharing.ShareImageTextureOnAndroidWithMethod);
+    }
+
+    /// <summary>
+    /// The message and the method of each share mode, handed to share with the picture of the canvas.
+    /// </summary>
+    private void ShareByMode(string mode, Action<string, Texture2D, sharingMethods> share)
+    {
         string link;
                 
         if (mode == "all")
         {
             link = SettingsLocale.ShareMessage + SettingsTheme.AppHttpUrl;
-            Sharing.ShareImageTextureOnAndroidWithMethod(link, this.sharingTexture, sharingMethods.General);
+            share(link, this.sharingTexture, sharingMethods.General);
         }
         else if (mode == "face")
         {
             link = SettingsTheme.AppHttpUrl ;
-            Sharing.ShareImageTextureOnAndroidWithMethod(link, this.sharingTexture, sharingMethods.Facebook);
+            share(link, this.sharingTexture, sharingMethods.Facebook);
         }
         else if (mode == "mail")
         {
             link = SettingsLocale.ShareMessage + SettingsTheme.AppHttpUrl;
-            Sharing.ShareImageTextureOnAndroidWithMethod(link, this.sharingTexture, sharingMethods.Email);
+            share(link, this.sharingTexture, sharingMethods.Email);
         }
         else if (mode == "twit")
         {
             link = SettingsLocale.ShareMessage + SettingsTheme.AppHttpUrl;
-            Sharing.ShareImageTextureOnAndroidWithMethod(link, this.sharingTexture, sharingMethods.Twitter);
+            share(link, this.sharingTexture, sharingMethods.Twitter);
         }
         else if (mode == "whatsapp")
         {
             link = SettingsLocale.ShareMessage + SettingsTheme.AppHttpUrl;            
-            Sharing.ShareImageTextureOnAndroidWithMethod(link, this.sharingTexture, sharingMethods.Whatsapp);
+            share(link, this.sharingTexture, sharingMethods.Whatsapp);
         }
         else if (mode == "puzzle")
         {
             link = SettingsLocale.ShareMessage + SettingsTheme.AppHttpUrl;
-            Sharing.ShareImageTextureOnAndroidWithMethod(link, this.puzzleTexture, sharingMethods.Puzzle);
+            share(link, this.puzzleTexture, sharingMethods.Puzzle);
         }
+    }
+
+    /// <summary>
+    /// A button of the gallery's share popup: the active tile's saved picture, by the mode's method and message.
+    /// </summary>
+    public void ShareFromGallery(string mode)
+    {
+        PopupManager.instance.ClosePopup(PopupType.ShareFromGallery);
+        string imageFileName = ColoringPageThumbnail.activeThumbnail.ColoringPageName + "_share.jpg";
+        ShareByMode(mode, (link, texture, method) => Sharing.ShareImageFileOnAndroidWithMethod(link, imageFileName, method));
     }
 
     public void ShareOniOS()

@@ -571,6 +571,11 @@ public class WindowManager : MonoBehaviour
 		this.popupOtherApps.SetActive(false);
 	}
 
+	public void ShareApp()
+	{
+		Sharing.ShareTextOnAndroidWithMethod(SettingsLocale.ShareMessage + SettingsTheme.AppHttpUrl, sharingMethods.General);
+	}
+
 	public void MakeGalleryButtonActive(bool isActive)
 	{
 		if (isActive != this.isGalleryButtonActive)

@@ -87,7 +87,7 @@ public class SaveTests
     }
 
     [Fact]
-    public void ADeletedDrawingLeavesTheGallery()
+    public void AGalleryDrawingIsSharedFromItsTileAndDeleted()
     {
         string name = DrawAndGoBack();
         Run("click galleryButton");
@@ -95,7 +95,19 @@ public class SaveTests
         Run("click share");
         Assert.Equal(PopupType.ShareFromGallery, PopupScreen.CurrentlyOpenPopup);
         Assert.Same(tile, ColoringPageThumbnail.activeThumbnail);
-        Run("click ShareFromGalleryClose", "click delete");
+        Run("click ShareFromGalleryClose");
+        foreach (string method in new[] { "Mail", "Whatsapp" })
+        {
+            AndroidJavaObject.StartedActivities.Clear();
+            Run("click share", "click ShareFromGallery" + method);
+            Assert.Equal(PopupType.none, PopupScreen.CurrentlyOpenPopup);
+            AndroidJavaObject intent = Assert.Single(AndroidJavaObject.StartedActivities);
+            AndroidJavaObject send = method == "Mail" ? (AndroidJavaObject)intent.Extras.First().Value : intent;
+            Assert.Equal(method == "Mail" ? "message/rfc822" : "com.whatsapp", send.Get<string>(method == "Mail" ? "type" : "package"));
+            string image = send.Extras.First(e => e.Key == "android.intent.extra.STREAM").Value.ToString();
+            Assert.Equal(File.ReadAllBytes(Data(name + "_share.jpg")), File.ReadAllBytes(Path.Combine(DataPath, "tempshare", Path.GetFileName(image))));
+        }
+        Run("click delete");
         Assert.Equal(PopupType.DeleteDrawingFromGallery, PopupScreen.CurrentlyOpenPopup);
         Run("click DeleteDrawingYes");
         Assert.False(tile.gameObject.activeSelf);
@@ -140,6 +152,19 @@ public class SaveTests
         string image = send.Extras.First(e => e.Key == "android.intent.extra.STREAM").Value.ToString();
         Assert.StartsWith("content://com.coloring.app.fileprovider/my-artwork-", image);
         Assert.True(File.Exists(Path.Combine(DataPath, "tempshare", image.Substring(image.LastIndexOf('/') + 1))));
+    }
+
+    [Fact]
+    public void TheIndexShareButtonSharesTheApp()
+    {
+        Home();
+        AndroidJavaObject.StartedActivities.Clear();
+        Run("click shareButton");
+        AndroidJavaObject chooser = Assert.Single(AndroidJavaObject.StartedActivities);
+        Assert.Equal("android.intent.action.CHOOSER", chooser.Get<string>("action"));
+        AndroidJavaObject send = (AndroidJavaObject)chooser.Extras.First().Value;
+        Assert.Equal("text/plain", send.Get<string>("type"));
+        Assert.Equal(SettingsLocale.ShareMessage + SettingsTheme.AppHttpUrl, send.Extras.Single(e => e.Key == "android.intent.extra.TEXT").Value);
     }
 
     [Fact]
