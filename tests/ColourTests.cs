@@ -9,6 +9,7 @@ public class ColourTests
 {
     static DrawerMain Drawer => DrawerMain.Instance;
     static Color ImageColor(string name) => Find<Image>(name).color;
+    static Color FillColor => GameObject.FindGameObjectsWithTag("FillObject").First(f => f.GetComponent<SpriteRenderer>().sprite != null).GetComponent<SpriteRenderer>().color;
     static GameObject[] HistoryPencils => GameObject.Find("ColoringPencilsContainer").GetComponentsInChildren<PushDown>().Select(p => p.gameObject).Where(p => p.name == "CustomColor").ToArray();
 
     [Fact]
@@ -19,7 +20,7 @@ public class ColourTests
         Assert.Equal(Color.red, Drawer.CurColor);
         Assert.Equal(Color.red, ImageColor("CurrentColor"));
         Tap(540, 1000);
-        Assert.Equal(Color.red, GameObject.FindGameObjectsWithTag("FillObject").First(f => f.GetComponent<SpriteRenderer>().sprite != null).GetComponent<SpriteRenderer>().color);
+        Assert.Equal(Color.red, FillColor);
 
         Run("click LineButton", "click RainbowBackground");
         Assert.True(Find<LineDrawer>("lineDrawerObject").UseRainbow);
@@ -58,7 +59,7 @@ public class ColourTests
         Assert.Equal(PopupType.none, PopupScreen.CurrentlyOpenPopup);
         Assert.Contains(HistoryPencils, p => p.GetComponent<Image>().color == chosen);
         Tap(540, 1000);
-        Assert.Equal(chosen, GameObject.FindGameObjectsWithTag("FillObject").First(f => f.GetComponent<SpriteRenderer>().sprite != null).GetComponent<SpriteRenderer>().color);
+        Assert.Equal(chosen, FillColor);
     }
 
     [Fact]

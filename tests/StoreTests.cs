@@ -129,19 +129,15 @@ public class StoreTests
     public void TheAppPromosOpenTheirStorePages()
     {
         Home();
-        System.IO.StringWriter output = new System.IO.StringWriter();
-        System.IO.TextWriter before = System.Console.Out;
-        System.Console.SetOut(output);
-        try
+        string output = ConsoleOf(() =>
         {
             PopupManager.instance.ShowSpecificAppPopup(true);
             Run("click SpecificAppYes");
             PopupManager.instance.ShowMorePopup(true);
             Run("click OtherApp_com.coloring.horse");
-        }
-        finally { System.Console.SetOut(before); }
-        Assert.Contains("OpenURL market://details?id=com.raldavel.animals&referrer=utm_source%3DSpecificAppPopup_com.coloring.fishdolphins", output.ToString());
-        Assert.Contains("OpenURL market://details?id=com.coloring.horse&referrer=utm_source%3DMoreAppsPopup_com.coloring.fishdolphins", output.ToString());
+        });
+        Assert.Contains("OpenURL market://details?id=com.raldavel.animals&referrer=utm_source%3DSpecificAppPopup_com.coloring.fishdolphins", output);
+        Assert.Contains("OpenURL market://details?id=com.coloring.horse&referrer=utm_source%3DMoreAppsPopup_com.coloring.fishdolphins", output);
         Assert.Equal(PopupType.none, PopupScreen.CurrentlyOpenPopup);
     }
 
