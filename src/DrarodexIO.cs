@@ -51,9 +51,8 @@ public class DrarodexIO : MonoBehaviour
 	{
 		// The text after the last '.' is treated as an extension only if it has at most three
 		// characters, e.g. "pic.jpeg" (5 from the dot) is returned unchanged. With no '.' at all,
-		// LastIndexOf is -1, the difference exceeds 4 for any path of four or more characters, and
 		// the path is returned whole.
-		if (filePath.Length - filePath.LastIndexOf('.') > 4)
+		if (filePath.LastIndexOf('.') < 0 || filePath.Length - filePath.LastIndexOf('.') > 4)
 		{
 			return filePath;
 		}
@@ -78,9 +77,7 @@ public class DrarodexIO : MonoBehaviour
 
 	public static bool CreateDirectory(string path)
 	{
-		// The path is combined with the root here and again inside DirectoryExists, so the root is
-		// prefixed twice in the checked path.
-		if (DirectoryExists(GetCombinedPath(AppRootDevicePath, path)))
+		if (DirectoryExists(path))
 		{
 			return true;
 		}
@@ -146,7 +143,7 @@ public class DrarodexIO : MonoBehaviour
 		rawTexture.compressed = compression;
 		// Header layout: height, width, format as int, compressed flag, data length, then the raw
 		// bytes; a reader must follow the same order.
-		Stream stream = new FileStream(GetCombinedPath(AppRootDevicePath, filePath), FileMode.Create, FileAccess.Write);
+		using Stream stream = new FileStream(GetCombinedPath(AppRootDevicePath, filePath), FileMode.Create, FileAccess.Write);
 		var binaryWriter = new BinaryWriter(stream);
 		binaryWriter.Write(rawTexture.Height);
 		binaryWriter.Write(rawTexture.Width);
@@ -320,7 +317,10 @@ public class DrarodexIO : MonoBehaviour
 		var result = DateTime.MinValue;
 		try
 		{
-			result = File.GetLastWriteTime(GetCombinedPath(AppRootDevicePath, path));
+			if (File.Exists(GetCombinedPath(AppRootDevicePath, path)))
+			{
+				result = File.GetLastWriteTime(GetCombinedPath(AppRootDevicePath, path));
+			}
 		}
 		catch (Exception)
 		{

@@ -629,6 +629,7 @@ public class LineDrawer : MonoBehaviour, IDrawer {
             {
                 rainbowColors[0] = NextRainbowColor();
                 rainbowColors[1] = rainbowColors[0];
+                vectroLines[lineCounter].SetColors(rainbowColors);
             }
             vectroLines[lineCounter].Draw3D();
 

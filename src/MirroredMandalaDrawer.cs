@@ -66,8 +66,9 @@ public class MirroredMandalaDrawer : MasterMandalaDrawer, IDrawer
         // the screen origin.
         reflectionLine = touchPosition - ZoomContainer.Instance.transform.position;
         // Normalised because Vector2.Reflect expects a unit normal. A touch exactly on the centre
-        // gives zero magnitude and a NaN vector.
-        reflectionLine /= reflectionLine.magnitude;             // make vector which indicates reflection line normal
+        // keeps the zero vector, so the stroke is mirrored through the centre.
+        if (reflectionLine.magnitude > 0)
+            reflectionLine /= reflectionLine.magnitude;             // make vector which indicates reflection line normal
         normalDrawer.DrawBegin(touchPosition, sortingOrder);
         mirroredDrawer.DrawBegin(touchPosition, sortingOrder);
     }

@@ -27,7 +27,7 @@ public static class PersistiveSettings
                 {
                     WriteLog.Write(" App previously installed, use categories ");
                     PlayerPrefs.SetInt("UseCategories", SettingsTheme.UseCategories ? 1 : 0);
-                    return SettingsTheme.UseCategories;
+                    return SettingsTheme.UseCategories && SettingsTheme.ColoringPagesInCategory.Count > 2;
                 }
                 // The remote choice is saved once on first read, so later remote changes do not
                 // affect this user.

@@ -805,10 +805,11 @@ public class SaveLoad : Singleton<SaveLoad>
             }
         }
 
+        Stream writer = null;
         try
         {
             //Save stamps to xml
-            Stream writer = DrarodexIO.CreateFileStream(DirFileName + ".xml");
+            writer = DrarodexIO.CreateFileStream(DirFileName + ".xml");
             System.Xml.Serialization.XmlSerializer serializer = new System.Xml.Serialization.XmlSerializer(StampList.GetType());
             serializer.Serialize(writer, StampList);
             writer.Close();
@@ -821,6 +822,7 @@ public class SaveLoad : Singleton<SaveLoad>
         }
         catch (Exception e)
         {
+            writer?.Close();
             return false;
         }
 
@@ -831,7 +833,6 @@ public class SaveLoad : Singleton<SaveLoad>
     {
         StampList.Clear();
 
-        FileStream f = null;
         string extension = null;
 
         // Older saves use the binary .csl format instead of xml.
@@ -842,7 +843,7 @@ public class SaveLoad : Singleton<SaveLoad>
 
         if (extension != null)
         {
-            f = DrarodexIO.ReadFileStream(filenaam + extension);
+            using FileStream f = DrarodexIO.ReadFileStream(filenaam + extension);
 
             //XML
             if (extension == ".xml")
@@ -875,7 +876,7 @@ public class SaveLoad : Singleton<SaveLoad>
 
         if (extension != null)
         {
-            FileStream f = DrarodexIO.ReadFileStream(filenaam + extension);
+            using FileStream f = DrarodexIO.ReadFileStream(filenaam + extension);
 
             //XML
             if (extension == "_text.xml")

@@ -175,12 +175,12 @@ public static class Sharing {
         //Now copy the original image to the folder and share from there
         try
         {
-            // Any failure here, such as a missing source file, is swallowed with no message.
             File.Copy(MonkeysPath.SavingDataPath + "/" + imageFileName, MonkeysPath.InternalPath + "/tempshare/" + shareFileName);
             ShareImageAndTextThroughFileProvider(shareFileName, MonkeysPath.InternalPath, "tempshare", message, method);
         }
         catch (Exception)
         {
+            PopupManager.instance.ShowNotification("Sharing your artwork failed. ");
         }
     }
 
@@ -272,8 +272,9 @@ public static class Sharing {
         if (method == sharingMethods.Email || method == sharingMethods.General)
             return true;
 
-        // Looks up the activity afresh, so this works before Initialize; still, packagenames is
-        // empty until then and the lookup throws, which the catch turns into false.
+        if (!isInitDone)
+            Initialize();
+
         AndroidJavaClass unity = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
         AndroidJavaObject currentActivity = unity.GetStatic<AndroidJavaObject>("currentActivity");
         AndroidJavaObject pm = currentActivity.Call<AndroidJavaObject>("getPackageManager");

@@ -31,6 +31,7 @@ public static class SharingLegacy {
         }
         catch (Exception)
         {
+            PopupManager.instance.ShowNotification("Sharing your artwork failed. ");
         }
     }
 

@@ -791,7 +791,7 @@ public class TextObject : MonoBehaviour
         ButtonsParent.anchorMin = new Vector2(0.5f, oppositeStateInt);
         ButtonsParent.anchorMax = new Vector2(0.5f, oppositeStateInt);
 
-        gameObject.SetActive(false);
+        ButtonsParent.gameObject.SetActive(false);
         bool pTopCrossedBorder = false;
         bool pBottomCrossedBorder = false;
         CheckIfButtonBarIsOverBorder(out pTopCrossedBorder, out pBottomCrossedBorder);
@@ -802,7 +802,7 @@ public class TextObject : MonoBehaviour
         ButtonsParent.anchorMin = new Vector2(0.5f, oppositeStateInt);
         ButtonsParent.anchorMax = new Vector2(0.5f, oppositeStateInt);
 
-        gameObject.SetActive(true);
+        ButtonsParent.gameObject.SetActive(true);
 
         if (pTopCrossedBorder && pBottomCrossedBorder)
         {

@@ -484,9 +484,7 @@ public class WindowManager : MonoBehaviour
 			this.ReviewButton.SetActive(true);
 			buttonCount++;
 		}
-		// Unlike the review fallback, this does not check whether the button is already active, so
-		// it can be counted twice.
-		if (buttonCount < 2 && !hideNoAds)
+		if (buttonCount < 2 && !hideNoAds && !this.NoAdsButton.activeSelf)
 		{
 			this.NoAdsButton.SetActive(true);
 			buttonCount++;
