@@ -40,11 +40,11 @@ public class DrarodexIO : MonoBehaviour
 	{
 		// A null or empty first part becomes "", so ("", "x") gives "/x". Later parts are checked
 		// only for null, so an empty one still adds a '/'.
-		string text = ((!string.IsNullOrEmpty(fileOrFoldername1)) ? StripAndTrimDirectory(fileOrFoldername1) : "");
-		text = ((fileOrFoldername2 != null) ? $"{text}/{StripAndTrimDirectory(fileOrFoldername2)}" : text);
-		text = ((fileOrFoldername3 != null) ? $"{text}/{StripAndTrimDirectory(fileOrFoldername3)}" : text);
-		text = ((fileOrFoldername4 != null) ? $"{text}/{StripAndTrimDirectory(fileOrFoldername4)}" : text);
-		return (fileOrFoldername5 != null) ? $"{text}/{StripAndTrimDirectory(fileOrFoldername5)}" : text;
+		string combinedPath = ((!string.IsNullOrEmpty(fileOrFoldername1)) ? StripAndTrimDirectory(fileOrFoldername1) : "");
+		combinedPath = ((fileOrFoldername2 != null) ? $"{combinedPath}/{StripAndTrimDirectory(fileOrFoldername2)}" : combinedPath);
+		combinedPath = ((fileOrFoldername3 != null) ? $"{combinedPath}/{StripAndTrimDirectory(fileOrFoldername3)}" : combinedPath);
+		combinedPath = ((fileOrFoldername4 != null) ? $"{combinedPath}/{StripAndTrimDirectory(fileOrFoldername4)}" : combinedPath);
+		return (fileOrFoldername5 != null) ? $"{combinedPath}/{StripAndTrimDirectory(fileOrFoldername5)}" : combinedPath;
 	}
 
 	public static string RemoveExtensionFromFilePath(string filePath)
@@ -61,18 +61,18 @@ public class DrarodexIO : MonoBehaviour
 
 	public static bool DirectoryExists(string path)
 	{
-		var flag = false;
+		var exists = false;
 		try
 		{
-			flag = Directory.Exists(GetCombinedPath(AppRootDevicePath, path));
+			exists = Directory.Exists(GetCombinedPath(AppRootDevicePath, path));
 		}
 		catch (Exception ex)
 		{
-			flag = false;
+			exists = false;
 			Debug.Log("DrarodexIO: Error checking if Directory exists: " + GetCombinedPath(AppRootDevicePath, path));
 			Debug.Log("DrarodexIO: Error checking if Directory exists msg: " + ex.Message);
 		}
-		return flag;
+		return exists;
 	}
 
 	public static bool CreateDirectory(string path)
@@ -81,7 +81,7 @@ public class DrarodexIO : MonoBehaviour
 		{
 			return true;
 		}
-		var flag = true;
+		var success = true;
 		try
 		{
 			Directory.CreateDirectory(GetCombinedPath(AppRootDevicePath, path));
@@ -90,35 +90,35 @@ public class DrarodexIO : MonoBehaviour
 		{
 			Debug.Log("DrarodexIO: Failed creating the folder: " + GetCombinedPath(AppRootDevicePath, path));
 			Debug.Log("DrarodexIO: Failed creating the folder msg: " + ex.Message);
-			flag = false;
+			success = false;
 		}
-		return flag;
+		return success;
 	}
 
 	public static IEnumerable<string> GetFileList(string folderPath, string searchPattern = null)
 	{
-		var array = (string[])null;
+		string[] fileNames = null;
 		try
 		{
-			// A null or empty pattern lists every file; any exception leaves the array null and
+			// A null or empty pattern lists every file; any exception leaves the list null and
 			// the method returns null rather than an empty list.
-			array = string.IsNullOrEmpty(searchPattern) ? Directory.GetFiles(GetCombinedPath(AppRootDevicePath, folderPath)) : Directory.GetFiles(GetCombinedPath(AppRootDevicePath, folderPath), searchPattern);
+			fileNames = string.IsNullOrEmpty(searchPattern) ? Directory.GetFiles(GetCombinedPath(AppRootDevicePath, folderPath)) : Directory.GetFiles(GetCombinedPath(AppRootDevicePath, folderPath), searchPattern);
 		}
 		catch (Exception ex)
 		{
 			Debug.Log("DrarodexIO: Error getting filelist from: " + folderPath);
 			Debug.Log("DrarodexIO: Error getting filelist from msg: " + ex.Message);
 		}
-		if (array != null)
+		if (fileNames != null)
 		{
-			for (var i = 0; i < array.Length; i++)
+			for (var i = 0; i < fileNames.Length; i++)
 			{
 				// Keeps only the file name after the last '/', so separators other than '/' are
 				// not stripped.
-				array[i] = array[i].Substring(array[i].LastIndexOf('/') + 1);
+				fileNames[i] = fileNames[i].Substring(fileNames[i].LastIndexOf('/') + 1);
 			}
 		}
-		return array;
+		return fileNames;
 	}
 
 	/// <summary>
@@ -222,37 +222,37 @@ public class DrarodexIO : MonoBehaviour
 		}
 		// The 1x1 size is a placeholder; LoadImage resizes the texture to the image. A failed load
 		// still returns this texture, not null.
-		var texture2D = new Texture2D(1, 1, textureFormat, false);
+		var texture = new Texture2D(1, 1, textureFormat, false);
 		try
 		{
-			texture2D.LoadImage(ReadBytes(filePath));
+			texture.LoadImage(ReadBytes(filePath));
 		}
 		catch (Exception ex)
 		{
 			Debug.Log("DrarodexIO: Error loading image into texture format: " + ex.Message);
 		}
-		return texture2D;
+		return texture;
 	}
 
 	public static bool ExistsImage(string filePath, ImageEncoding imageEncoding = ImageEncoding.Any)
 	{
-		var filePath2 = RemoveExtensionFromFilePath(filePath);
+		var pathWithoutExtension = RemoveExtensionFromFilePath(filePath);
 		switch (imageEncoding)
 		{
 		case ImageEncoding.JPG:
-			if (Exists(filePath2 + FILE_EXTENSION_JPG))
+			if (Exists(pathWithoutExtension + FILE_EXTENSION_JPG))
 			{
 				return true;
 			}
 			break;
 		case ImageEncoding.PNG:
-			if (Exists(filePath2 + FILE_EXTENSION_PNG))
+			if (Exists(pathWithoutExtension + FILE_EXTENSION_PNG))
 			{
 				return true;
 			}
 			break;
 		case ImageEncoding.Any:
-			if (Exists(filePath2 + FILE_EXTENSION_JPG) || Exists(filePath2 + FILE_EXTENSION_PNG))
+			if (Exists(pathWithoutExtension + FILE_EXTENSION_JPG) || Exists(pathWithoutExtension + FILE_EXTENSION_PNG))
 			{
 				return true;
 			}
@@ -263,30 +263,30 @@ public class DrarodexIO : MonoBehaviour
 
 	public static string GetValidatedExistingImageFileName(string filePath, ImageEncoding imageEncoding = ImageEncoding.Any)
 	{
-		var filePath2 = RemoveExtensionFromFilePath(filePath);
+		var pathWithoutExtension = RemoveExtensionFromFilePath(filePath);
 		switch (imageEncoding)
 		{
 		case ImageEncoding.JPG:
-			if (Exists(filePath2 + FILE_EXTENSION_JPG))
+			if (Exists(pathWithoutExtension + FILE_EXTENSION_JPG))
 			{
-				return filePath2 + FILE_EXTENSION_JPG;
+				return pathWithoutExtension + FILE_EXTENSION_JPG;
 			}
 			break;
 		case ImageEncoding.PNG:
-			if (Exists(filePath2 + FILE_EXTENSION_PNG))
+			if (Exists(pathWithoutExtension + FILE_EXTENSION_PNG))
 			{
-				return filePath2 + FILE_EXTENSION_PNG;
+				return pathWithoutExtension + FILE_EXTENSION_PNG;
 			}
 			break;
 		case ImageEncoding.Any:
 			// Same precedence as ImportImageToTexture: JPG is checked before PNG.
-			if (Exists(filePath2 + FILE_EXTENSION_JPG))
+			if (Exists(pathWithoutExtension + FILE_EXTENSION_JPG))
 			{
-				return filePath2 + FILE_EXTENSION_JPG;
+				return pathWithoutExtension + FILE_EXTENSION_JPG;
 			}
-			if (Exists(filePath2 + FILE_EXTENSION_PNG))
+			if (Exists(pathWithoutExtension + FILE_EXTENSION_PNG))
 			{
-				return filePath2 + FILE_EXTENSION_PNG;
+				return pathWithoutExtension + FILE_EXTENSION_PNG;
 			}
 			break;
 		}
@@ -331,7 +331,7 @@ public class DrarodexIO : MonoBehaviour
 
 	public static bool Delete(string path)
 	{
-		var flag = true;
+		var success = true;
 		try
 		{
 			// A missing file is not an error, so deleting it returns true.
@@ -342,16 +342,16 @@ public class DrarodexIO : MonoBehaviour
 		}
 		catch (Exception ex)
 		{
-			flag = false;
+			success = false;
 			Debug.Log("DrarodexIO: Deleting file failed: " + GetCombinedPath(AppRootDevicePath, path));
 			Debug.Log("DrarodexIO: Deleting file failed msg: " + ex.Message);
 		}
-		return flag;
+		return success;
 	}
 
 	public static bool CreateEmptyFile(string path)
 	{
-		var flag = true;
+		var success = true;
 		try
 		{
 			// Dispose closes the handle at once so the file can be reopened; an existing file is
@@ -362,14 +362,14 @@ public class DrarodexIO : MonoBehaviour
 		{
 			Debug.Log("DrarodexIO: Failed to create file: " + GetCombinedPath(AppRootDevicePath, path));
 			Debug.Log("DrarodexIO: Failed to create file msg: " + ex.Message);
-			flag = false;
+			success = false;
 		}
-		return flag;
+		return success;
 	}
 
 	public static bool Rename(string pathFrom, string pathTo)
 	{
-		var flag = true;
+		var success = true;
 		try
 		{
 			// File.Move fails if the destination exists, so callers that overwrite must delete the
@@ -381,9 +381,9 @@ public class DrarodexIO : MonoBehaviour
 			Debug.Log("DrarodexIO: Renaming Failed: " + ex.Message);
 			Debug.Log("DrarodexIO: Renaming From: " + pathFrom);
 			Debug.Log("DrarodexIO: Renaming To: " + pathTo);
-			flag = false;
+			success = false;
 		}
-		return flag;
+		return success;
 	}
 
 	public static bool SecureWriteText(string fullPath, string content)
@@ -404,23 +404,23 @@ public class DrarodexIO : MonoBehaviour
 
 	public static bool WriteText(string path, string content)
 	{
-		var flag = true;
+		var success = true;
 		try
 		{
 			File.WriteAllText(GetCombinedPath(AppRootDevicePath, path), content);
 		}
 		catch (Exception ex)
 		{
-			flag = false;
+			success = false;
 			Debug.Log("DrarodexIO: Failed to write data, path: " + GetCombinedPath(AppRootDevicePath, path));
 			Debug.Log("DrarodexIO: Failed to write data, because: " + ex.Message);
 		}
-		return flag;
+		return success;
 	}
 
 	public static string ReadText(string path)
 	{
-		var result = (string)null;
+		string result = null;
 		try
 		{
 			result = File.ReadAllText(GetCombinedPath(AppRootDevicePath, path));
@@ -448,7 +448,7 @@ public class DrarodexIO : MonoBehaviour
 
 	public static bool WriteBytes(string path, byte[] content)
 	{
-		var flag = true;
+		var success = true;
 		try
 		{
 			File.WriteAllBytes(GetCombinedPath(AppRootDevicePath, path), content);
@@ -457,14 +457,14 @@ public class DrarodexIO : MonoBehaviour
 		{
 			Debug.Log("DrarodexIO: Error writing file: " + GetCombinedPath(AppRootDevicePath, path));
 			Debug.Log("DrarodexIO: Error writing file msg: " + ex.Message);
-			flag = false;
+			success = false;
 		}
-		return flag;
+		return success;
 	}
 
 	public static byte[] ReadBytes(string path)
 	{
-		var result = (byte[])null;
+		byte[] result = null;
 		try
 		{
 			result = File.ReadAllBytes(GetCombinedPath(AppRootDevicePath, path));
@@ -480,7 +480,7 @@ public class DrarodexIO : MonoBehaviour
 	public static FileStream CreateFileStream(string path)
 	{
 		Debug.Log("DrarodexIO: CreateFileStream: " + path);
-		var result = (FileStream)null;
+		FileStream result = null;
 		try
 		{
 			// FileMode.Create truncates an existing file; the caller owns and must dispose the

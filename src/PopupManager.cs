@@ -36,7 +36,7 @@ public class PopupManager : MonoBehaviour
 	/// Guards the one-time AppStart promo and differs from appStartHandled, which only gates
 	/// OnApplicationFocus until Start has run.
 	/// </summary>
-	private bool appStarthandled;
+	private bool appStartPromoHandled;
 
 	/// <summary>
 	/// Set when the app-close promo is requested, so closing that popup or regaining focus quits
@@ -138,13 +138,11 @@ public class PopupManager : MonoBehaviour
 		{
 			AdClicked = true;
 		}
-		PopupScreen[] array = UnityEngine.Object.FindObjectsOfType(typeof(PopupScreen)) as PopupScreen[];
-		foreach (PopupScreen popupScreen in array)
+		foreach (PopupScreen popupScreen in UnityEngine.Object.FindObjectsOfType<PopupScreen>())
 		{
 			AllPopupScreens.Add(popupScreen.Type, popupScreen);
 		}
-		PromoPopupScreen[] array2 = UnityEngine.Object.FindObjectsOfType(typeof(PromoPopupScreen)) as PromoPopupScreen[];
-		foreach (PromoPopupScreen promoPopupScreen in array2)
+		foreach (PromoPopupScreen promoPopupScreen in UnityEngine.Object.FindObjectsOfType<PromoPopupScreen>())
 		{
 			// Screens the user already opted out of never enter the eligible set.
 			if (!promoPopupScreen.DontAsk)
@@ -207,9 +205,9 @@ public class PopupManager : MonoBehaviour
 		{
 			// The AppStart promo fires once per session, on the first focus gain while the ebook
 			// is not purchased or already downloaded.
-			if (!appStarthandled)
+			if (!appStartPromoHandled)
 			{
-				appStarthandled = true;
+				appStartPromoHandled = true;
 				handlePromoPopupMoment(PromoMoment.AppStart);
 			}
 		}
@@ -339,24 +337,24 @@ public class PopupManager : MonoBehaviour
 		{
 			return;
 		}
-		string text = "";
+		string popupList = "";
 		switch (moment)
 		{
 		case PromoMoment.AppStart:
-			text = RemoteSettings.Settings.popup_at_start;
+			popupList = RemoteSettings.Settings.popup_at_start;
 			break;
 		case PromoMoment.AppClose:
-			text = RemoteSettings.Settings.popup_at_app_close;
+			popupList = RemoteSettings.Settings.popup_at_app_close;
 			appExitByBackButtonTried = true;
 			break;
 		case PromoMoment.BackToCanvas:
-			text = RemoteSettings.Settings.popup_at_back_to_index;
+			popupList = RemoteSettings.Settings.popup_at_back_to_index;
 			break;
 		case PromoMoment.InterstitialClose:
-			text = RemoteSettings.Settings.popup_at_interstitial_close;
+			popupList = RemoteSettings.Settings.popup_at_interstitial_close;
 			break;
 		case PromoMoment.BackFromOpenedAd:
-			text = RemoteSettings.Settings.popup_at_back_from_opened_ad;
+			popupList = RemoteSettings.Settings.popup_at_back_from_opened_ad;
 			AdClicked = false;
 			break;
 		default:
@@ -366,39 +364,36 @@ public class PopupManager : MonoBehaviour
 		// back-from-ad list.
 		if (AdClicked)
 		{
-			text = RemoteSettings.Settings.popup_at_back_from_opened_ad;
+			popupList = RemoteSettings.Settings.popup_at_back_from_opened_ad;
 			AdClicked = false;
 		}
-		if (text == null)
+		if (popupList == null)
 		{
 			return;
 		}
-		string text2;
-		string[] array;
+		string[] popupNames;
 		PopupType popupType = PopupType.none;
 		try
 		{
 			// The remote value is a comma-separated list of PopupType names, shuffled so each
 			// eligible promo has a chance to be picked. An unknown name throws and cancels the
 			// whole moment.
-			array = text.Split(',');
-			if (array.Length > 1)
+			popupNames = popupList.Split(',');
+			if (popupNames.Length > 1)
 			{
-				for (int j = 0; j < array.Length; j++)
+				for (int j = 0; j < popupNames.Length; j++)
 				{
-					int num = UnityEngine.Random.Range(0, array.Length);
-					string text3 = array[j];
-					array[j] = array[num];
-					array[num] = text3;
+					int swapIndex = UnityEngine.Random.Range(0, popupNames.Length);
+					string swapped = popupNames[j];
+					popupNames[j] = popupNames[swapIndex];
+					popupNames[swapIndex] = swapped;
 				}
 			}
-			string[] array2 = array;
 			// Takes the first name in shuffled order that is still eligible; if none is, popupType
 			// keeps the last parsed value and the check below rejects it.
-			foreach (string value in array2)
+			foreach (string value in popupNames)
 			{
-				text2 = value.Trim();
-				popupType = (PopupType)Enum.Parse(typeof(PopupType), text2);
+				popupType = (PopupType)Enum.Parse(typeof(PopupType), value.Trim());
 				if (AllPromoScreens.ContainsKey(popupType))
 				{
 					break;
@@ -414,11 +409,11 @@ public class PopupManager : MonoBehaviour
 			return;
 		}
 		// Same clock as firstStartSecond: int seconds since 2015-01-01.
-		int num2 = (int)(DateTime.Now - new DateTime(2015, 1, 1)).TotalSeconds;
+		int now = (int)(DateTime.Now - new DateTime(2015, 1, 1)).TotalSeconds;
 		// Shows only when past the install grace period and the cooldown since the last promo.
 		// AppStart also needs the launch count on the cadence: with start_delay 2 and start_freq
 		// 3, launches 3, 6, 9 qualify. start_freq 0 throws DivideByZeroException.
-		if (num2 - firstStartSecond > RemoteSettings.Settings.min_seconds_before_first_promoscreen && num2 - PromoPopupScreen.SecondsLastPromo > RemoteSettings.Settings.min_seconds_between_promoscreens && ((startNumber > RemoteSettings.Settings.start_delay && (startNumber - RemoteSettings.Settings.start_delay - 1) % RemoteSettings.Settings.start_freq == 0L) || moment != PromoMoment.AppStart))
+		if (now - firstStartSecond > RemoteSettings.Settings.min_seconds_before_first_promoscreen && now - PromoPopupScreen.SecondsLastPromo > RemoteSettings.Settings.min_seconds_between_promoscreens && ((startNumber > RemoteSettings.Settings.start_delay && (startNumber - RemoteSettings.Settings.start_delay - 1) % RemoteSettings.Settings.start_freq == 0L) || moment != PromoMoment.AppStart))
 		{
 			OpenPopup(popupType);
 		}
@@ -428,38 +423,37 @@ public class PopupManager : MonoBehaviour
 	{
 		// Picks a random package name from the remote list that has a matching sprite in the icon
 		// sheet. With no match, the SpecificApp promo is disabled.
-		string[] array = RemoteSettings.Settings.specific_app_packagename.Split(',');
-		Sprite[] array2 = Resources.LoadAll<Sprite>("OtherAppIcons/iconsheet");
-		bool flag = false;
-		if (array.Length > 1)
+		string[] packageNames = RemoteSettings.Settings.specific_app_packagename.Split(',');
+		Sprite[] iconSprites = Resources.LoadAll<Sprite>("OtherAppIcons/iconsheet");
+		bool found = false;
+		if (packageNames.Length > 1)
 		{
-			for (int i = 0; i < array.Length; i++)
+			for (int i = 0; i < packageNames.Length; i++)
 			{
-				int num = UnityEngine.Random.Range(0, array.Length);
-				string text = array[i];
-				array[i] = array[num];
-				array[num] = text;
+				int swapIndex = UnityEngine.Random.Range(0, packageNames.Length);
+				string swapped = packageNames[i];
+				packageNames[i] = packageNames[swapIndex];
+				packageNames[swapIndex] = swapped;
 			}
 		}
-		foreach (string text2 in array)
+		foreach (string packageName in packageNames)
 		{
-			Sprite[] array3 = array2;
-			foreach (Sprite sprite in array3)
+			foreach (Sprite sprite in iconSprites)
 			{
-				if (sprite.name == text2)
+				if (sprite.name == packageName)
 				{
 					SpecificAppIcon.sprite = sprite;
-					specificAppPackageName = text2;
-					flag = true;
+					specificAppPackageName = packageName;
+					found = true;
 					break;
 				}
 			}
-			if (flag)
+			if (found)
 			{
 				break;
 			}
 		}
-		if (!flag)
+		if (!found)
 		{
 			RemovePromoFromAvailableList(PopupType.SpecificApp);
 			return;
@@ -756,7 +750,7 @@ public class PopupManager : MonoBehaviour
 		}
 		// Rating permanently stops the review prompt and counts how many times the store was
 		// opened for it.
-		Util.Logging.AnalyticsHandler.LogDefaultActivityEvent(Util.Logging.AnalyticsHandler.LogType.RateThisApp, (string)null, (string)null, -9999);
+		Util.Logging.AnalyticsHandler.LogDefaultActivityEvent(Util.Logging.AnalyticsHandler.LogType.RateThisApp, null, null, -9999);
 		PlayerPrefs.SetInt("NumberRatingsDone", PlayerPrefs.GetInt("NumberRatingsDone") + 1);
 		WindowManager.instance.OpenUrl(SettingsTheme.AppMarketUrl);
 	}
