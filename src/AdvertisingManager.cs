@@ -120,8 +120,8 @@ public class AdvertisingManager : Singleton<AdvertisingManager> {
             isInitDone = true;
             initBanners();
             initInterstitials();
-            // Rewarded videos only load for a nonzero store mode and non-premium users.
-            if((int)Singleton<ColoringPageStore>.Instance.ActiveStoreMode != 0 && (Singleton<ColoringPageStore>.Instance.IsPremiumBought == false)){
+            // Rewarded videos only load for a store mode other than None and non-premium users.
+            if(Singleton<ColoringPageStore>.Instance.ActiveStoreMode != StoreMode.None && (Singleton<ColoringPageStore>.Instance.IsPremiumBought == false)){
                 initRewardedVideo();
             }
 

@@ -134,7 +134,7 @@ public class ComplexColorbar : Singleton<ComplexColorbar>
         //if not, add new
         if (foundInHistory == false)
         {
-            GameObject pencil = Instantiate(motherHistoryPencil) as GameObject;
+            GameObject pencil = Instantiate(motherHistoryPencil);
             pencil.SetActive(true);
             pencil.name = "CustomColor";
             // The copy is reparented after Instantiate and its scale is forced back to 1, so the
@@ -232,7 +232,7 @@ public class ComplexColorbar : Singleton<ComplexColorbar>
         }
 
         //check if it must be shown as active
-        if (lineDrawObject.UseRainbow && (int)Singleton<DrawerMain>.Instance.ActiveDrawingMode == (int)DrawingModes.fill)
+        if (lineDrawObject.UseRainbow && Singleton<DrawerMain>.Instance.ActiveDrawingMode == DrawingModes.fill)
         {
             //get the rainbows!
             StartCoroutine(pushUpOnNextFrame(rainbowPencil));

@@ -228,7 +228,7 @@ public class InitColoringpageIndex : Singleton<InitColoringpageIndex> {
         if (!SettingsTheme.IsSimpleTheme) {
             // Height keeps the sprite's aspect ratio at panel width, e.g. a 300x600 sprite in a
             // 500 wide panel gets minHeight 1000.
-            categoryThumbnails[name].GetComponent<LayoutElement>().minHeight = (float)thumbSprite.rect.height / (float)thumbSprite.rect.width * coloringpagePanelWidth;
+            categoryThumbnails[name].GetComponent<LayoutElement>().minHeight = thumbSprite.rect.height / thumbSprite.rect.width * coloringpagePanelWidth;
         }
         categoryPanels[name] = Instantiate(CleanColoringpagePanel);
         categoryPanels[name].name = name;
@@ -369,7 +369,7 @@ public class InitColoringpageIndex : Singleton<InitColoringpageIndex> {
         coloringThumbNails[name].GetComponent<RectTransform>().localScale = unitVector;
         coloringThumbNails[name].GetComponent<ColoringPageThumbnail>().IsCreatedMandala = isCreateMandala;
         if (!SettingsTheme.IsSimpleTheme) {
-            coloringThumbNails[name].GetComponent<LayoutElement>().minHeight = (float)thumbSprite.rect.height / (float)thumbSprite.rect.width * coloringpagePanelWidth;
+            coloringThumbNails[name].GetComponent<LayoutElement>().minHeight = thumbSprite.rect.height / thumbSprite.rect.width * coloringpagePanelWidth;
         }
         if (isCreateMandala) {
             coloringThumbNails[name].GetComponent<ColoringPageThumbnail>().SetDeleteButtonForCreatedMandala();

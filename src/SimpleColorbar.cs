@@ -39,7 +39,7 @@ public class SimpleColorbar : Singleton<SimpleColorbar>
     public void RebuildColorBar()
     {
 
-        if (lineDrawer.UseRainbow && ((int)Singleton<DrawerMain>.Instance.ActiveDrawingMode) == (int)DrawingModes.fill)
+        if (lineDrawer.UseRainbow && Singleton<DrawerMain>.Instance.ActiveDrawingMode == DrawingModes.fill)
         {
             RainbowPencil.GetComponent<PushDown>().doPush();
             ColorScrollRect.horizontalNormalizedPosition = 0f;

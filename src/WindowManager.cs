@@ -524,7 +524,7 @@ public class WindowManager : MonoBehaviour
 			if (image != null)
 			{
 				// For example, 50 percent scales the previews to 0.5 on both X and Y.
-				image.gameObject.transform.localScale = new Vector3((float)percentage / 100f, (float)percentage / 100f, 1f);
+				image.gameObject.transform.localScale = new Vector3(percentage / 100f, percentage / 100f, 1f);
 			}
 		}
 		this.lineDrawer.LineThicknessRelativePercentage = percentage;

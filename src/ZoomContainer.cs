@@ -59,7 +59,7 @@ public class ZoomContainer : Singleton<ZoomContainer>
 		this.startDistanceBetweenFingers = Vector3.Distance(Finger1, Finger2);
 		// Finger positions are shifted down by CanvasMinY so they are measured in the container's
 		// local space.
-		this.startAverageFingerPosition = Vector3.Lerp(Finger1, Finger2, 0.5f) - new Vector3(0f, (float)CanvasBackground.Instance.CanvasMinY, 0f);
+		this.startAverageFingerPosition = Vector3.Lerp(Finger1, Finger2, 0.5f) - new Vector3(0f, CanvasBackground.Instance.CanvasMinY, 0f);
 		this.startVectorFingersToZoomContainerPosition = base.transform.localPosition - this.startAverageFingerPosition;
 	}
 
@@ -85,7 +85,7 @@ public class ZoomContainer : Singleton<ZoomContainer>
 			// Recomputed after clamping so the position follows the scale actually applied.
 			scaleFactor = base.transform.localScale.x / this.startZoomContainerScale.x;
 			// Keeps the same canvas point under the fingers' midpoint while the scale changes.
-			base.transform.localPosition = Vector3.Lerp(Finger1, Finger2, 0.5f) - new Vector3(0f, (float)CanvasBackground.Instance.CanvasMinY, 0f) + this.startVectorFingersToZoomContainerPosition * scaleFactor;
+			base.transform.localPosition = Vector3.Lerp(Finger1, Finger2, 0.5f) - new Vector3(0f, CanvasBackground.Instance.CanvasMinY, 0f) + this.startVectorFingersToZoomContainerPosition * scaleFactor;
 			this.KeepWithinScreenBorders();
 			if (this.OnZoomChanged != null)
 			{
@@ -96,7 +96,7 @@ public class ZoomContainer : Singleton<ZoomContainer>
 
 	public void ResetZoom()
 	{
-		base.transform.localPosition = new Vector3((float)Screen.width / 2f, (float)CanvasBackground.Instance.CanvasHeight / 2f, 0f);
+		base.transform.localPosition = new Vector3(Screen.width / 2f, CanvasBackground.Instance.CanvasHeight / 2f, 0f);
 		base.transform.localScale = new Vector3(1f, 1f, 1f);
 		this.startPosition = base.transform.position;
 		if (this.OnZoomChanged != null)
@@ -132,42 +132,42 @@ public class ZoomContainer : Singleton<ZoomContainer>
 	{
 		if (this.zoomContainerMinX() > 0f)
 		{
-			base.transform.localPosition = new Vector3(base.transform.localScale.x * (float)Screen.width / 2f, base.transform.localPosition.y, base.transform.localPosition.z);
+			base.transform.localPosition = new Vector3(base.transform.localScale.x * Screen.width / 2f, base.transform.localPosition.y, base.transform.localPosition.z);
 		}
 		if (this.zoomContainerMinY() > 0f)
 		{
 			// Z is taken from the world-space startPosition and not the current local Z.
-			base.transform.localPosition = new Vector3(base.transform.localPosition.x, (float)CanvasBackground.Instance.CanvasHeight * base.transform.localScale.x / 2f, this.startPosition.z);
+			base.transform.localPosition = new Vector3(base.transform.localPosition.x, CanvasBackground.Instance.CanvasHeight * base.transform.localScale.x / 2f, this.startPosition.z);
 		}
-		if (this.zoomContainerMaxX() < (float)Screen.width)
+		if (this.zoomContainerMaxX() < Screen.width)
 		{
-			base.transform.localPosition = new Vector3((float)Screen.width - base.transform.localScale.x * (float)Screen.width / 2f, base.transform.localPosition.y, base.transform.localPosition.z);
+			base.transform.localPosition = new Vector3(Screen.width - base.transform.localScale.x * Screen.width / 2f, base.transform.localPosition.y, base.transform.localPosition.z);
 		}
-		if (this.zoomContainerMaxY() < (float)CanvasBackground.Instance.CanvasHeight)
+		if (this.zoomContainerMaxY() < CanvasBackground.Instance.CanvasHeight)
 		{
-			base.transform.localPosition = new Vector3(base.transform.localPosition.x, (float)CanvasBackground.Instance.CanvasHeight - (float)CanvasBackground.Instance.CanvasHeight * base.transform.localScale.x / 2f, this.startPosition.z);
+			base.transform.localPosition = new Vector3(base.transform.localPosition.x, CanvasBackground.Instance.CanvasHeight - CanvasBackground.Instance.CanvasHeight * base.transform.localScale.x / 2f, this.startPosition.z);
 		}
 	}
 
 	private float zoomContainerMinX()
 	{
-		return base.transform.localPosition.x - (float)Screen.width / 2f * base.transform.localScale.x;
+		return base.transform.localPosition.x - Screen.width / 2f * base.transform.localScale.x;
 	}
 
 	private float zoomContainerMinY()
 	{
 		// The Y extent uses the X scale; this relies on the scale always being uniform.
-		return base.transform.localPosition.y - (float)CanvasBackground.Instance.CanvasHeight * base.transform.localScale.x / 2f;
+		return base.transform.localPosition.y - CanvasBackground.Instance.CanvasHeight * base.transform.localScale.x / 2f;
 	}
 
 	private float zoomContainerMaxX()
 	{
-		return base.transform.localPosition.x + (float)Screen.width / 2f * base.transform.localScale.x;
+		return base.transform.localPosition.x + Screen.width / 2f * base.transform.localScale.x;
 	}
 
 	private float zoomContainerMaxY()
 	{
-		return base.transform.localPosition.y + (float)CanvasBackground.Instance.CanvasHeight * base.transform.localScale.x / 2f;
+		return base.transform.localPosition.y + CanvasBackground.Instance.CanvasHeight * base.transform.localScale.x / 2f;
 	}
 
 	private Vector3 startPosition;
