@@ -251,7 +251,7 @@ public class SaveLoad : Singleton<SaveLoad>
 
         // In the simple theme nothing is drawn while in the mandala creator, and elsewhere only
         // when changes are pending.
-        if (!SettingsTheme.IsSimpleTheme || !(WindowManager.instance.ActivePage == "mandalacreator"))
+        if (!SettingsTheme.IsSimpleTheme || WindowManager.instance.ActivePage != "mandalacreator")
         {
             if (!SettingsTheme.IsSimpleTheme || DrawerMain.Instance.BoolSaveNecessary)
             {

@@ -535,7 +535,7 @@ public class WindowManager : MonoBehaviour
 		Color color = new Color(0.7f, 0.7f, 0.7f);
 		foreach (Image image in this.BackgroundsWhiteColorOverride)
 		{
-			if (!(image == null))
+			if (image != null)
 			{
 				if (boolWhiteselected)
 				{
